@@ -1,0 +1,7 @@
+using UnityEngine;
+
+class BulletResultBehaviour : MonoBehaviour
+{
+    public virtual void SetProperties(float inDamageArea, float inAttackPower)
+    { }
+}

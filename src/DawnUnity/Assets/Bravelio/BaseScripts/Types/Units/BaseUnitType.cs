@@ -1,0 +1,65 @@
+using Bravelio.Collections;
+using Bravelio.Enums;
+using UnityEngine;
+
+namespace Bravelio.Types.Units
+{
+	internal class BaseUnitType : UnitType
+	{
+		public override bool IsExplodeAfterDeath
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public override bool AttackBeyondScreen
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		public BaseUnitType()
+		{
+		}
+
+		public override bool IsBlockedWith(Blocker inBlocker)
+		{
+			return false;
+		}
+
+		public override RigidbodyConstraints GetRigidbodyConstraints(bool inAttackOrBlock)
+		{
+			return RigidbodyConstraints.FreezeAll;
+		}
+
+		public override Vector3 GetInitialPosition(Ray inRay, float inWidth, float inColliderCenterPosition)
+		{
+			bool flag = true;
+			float num = 0f;
+			for (float num2 = 0f; num2 < 3f; num2 += 1f)
+			{
+				Ray ray = new Ray(inRay.origin + new Vector3(inWidth * (num2 / 2f - 0.5f), 0f, 0f), Vector3.down);
+				RaycastHit hitInfo;
+				flag &= GameObjectCollection.FrontCollider.Raycast(ray, out hitInfo, 150f);
+				if (!flag)
+				{
+					return inRay.origin;
+				}
+				if (!(hitInfo.point.y >= num))
+				{
+					num = hitInfo.point.y;
+				}
+			}
+			return new Vector3(inRay.origin.x, num + inColliderCenterPosition, inRay.origin.z);
+		}
+
+		public override Quaternion GetInitialRotation(Ray inRay)
+		{
+			return Quaternion.Euler(Vector3.up);
+		}
+	}
+}

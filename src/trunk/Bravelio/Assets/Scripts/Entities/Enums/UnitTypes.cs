@@ -1,0 +1,14 @@
+namespace Bravelio.Enums {
+    public enum Unit {
+        Null = -1,
+        
+        Base = 0,
+        Soldier,
+        Mercenary,
+        LightTransport,
+        HeavyTransport,
+        Rocket,
+
+        Unique = 100
+    }
+}

@@ -1,0 +1,11 @@
+using System.Xml;
+
+namespace Bravelio.Tests
+{
+    public delegate void CheckChildDelegate(XmlNode inNode);
+
+    public interface ITest
+    {
+        void Run();
+    }
+}

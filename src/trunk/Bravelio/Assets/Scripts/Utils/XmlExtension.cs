@@ -1,0 +1,6 @@
+using System.Xml;
+
+namespace Bravelio.Utils
+{
+    public delegate void XmlChildMatchDelegate(XmlNode inNode);
+}
