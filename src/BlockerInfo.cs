@@ -1,10 +1,5 @@
 #region using
 
-using Bravelio.Graphics.Texts;
-using Bravelio.Graphics.SpritesContainers;
-using Bravelio.Graphics.Sliders;
-using Bravelio.Sounds;
-using Bravelio.Storages;
 using XmlNode = System.Xml.XmlNode;
 using XmlNodeList = System.Xml.XmlNodeList;
 using XmlAttribute = System.Xml.XmlAttribute;

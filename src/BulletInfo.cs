@@ -1,9 +1,6 @@
 #region using
 
 using System;
-using Bravelio.Graphics.SpritesContainers;
-using Bravelio.Sounds;
-using Bravelio.Storages;
 using XmlNode = System.Xml.XmlNode;
 using XmlNodeList = System.Xml.XmlNodeList;
 using XmlAttribute = System.Xml.XmlAttribute;

@@ -1,11 +1,6 @@
 #region using
 
 using System;
-using Bravelio.Graphics.Texts;
-using Bravelio.Graphics.SpritesContainers;
-using Bravelio.Graphics.Sliders;
-using Bravelio.Sounds;
-using Bravelio.Storages;
 using XmlNode = System.Xml.XmlNode;
 using XmlNodeList = System.Xml.XmlNodeList;
 using XmlAttribute = System.Xml.XmlAttribute;

@@ -8,16 +8,12 @@ using Bravelio.Entities.Drops;
 using Bravelio.Entities.Blockers;
 using Bravelio.Entities.Units;
 using Bravelio.Enums;
-using Bravelio.Storages;
 using Bravelio.Utils;
 
 using System.Xml;
 using XmlAttribute = System.Xml.XmlAttribute;
 using XmlNode = System.Xml.XmlNode;
-using Bravelio.Sounds;
 using Bravelio.Entities;
-using Bravelio.Videos;
-using Bravelio.Graphics.Effects;
 
 #endregion
 

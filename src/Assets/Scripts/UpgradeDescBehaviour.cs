@@ -1,6 +1,5 @@
 using Bravelio;
 using Bravelio.Entities.Units;
-using Bravelio.Entities.Weapons;
 using Bravelio.Enums;
 using Bravelio.Utils;
 using UnityEngine;

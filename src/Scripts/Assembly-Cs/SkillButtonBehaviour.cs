@@ -1,4 +1,3 @@
-using Bravelio.Audio;
 using Bravelio.Entities.Skills;
 using Bravelio.Enums;
 using UnityEngine;

@@ -1,4 +1,5 @@
 using Bravelio.Entities.Units;
+using Bravelio.Utils;
 using System;
 using UnityEngine;
 

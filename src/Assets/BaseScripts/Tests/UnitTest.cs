@@ -1,7 +1,7 @@
 using System.Xml;
 using Bravelio.Entities.Armies;
 using Bravelio.Entities.Sounds;
-using Bravelio.Entities.Sounds.Sounds;
+using static Bravelio.Entities.Sounds.Sounds;
 using Bravelio.Entities.Units;
 using Bravelio.Enums;
 using Bravelio.Utils;

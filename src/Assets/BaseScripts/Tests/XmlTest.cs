@@ -149,7 +149,7 @@ namespace Bravelio.Tests
 
 		protected void trace(string inString)
 		{
-			Debug.LogError(inString);
+			UnityEngine.Debug.LogError(inString);
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace Bravelio.Utils
 			ParseXmlNode(inNode, new string[]{inTag}, new XmlChildMatchDelegate[]{inDelegate});
 		}
 		
-		public static void ParseXmlNode(XmlNode inNode, string[] inTags, XmlChildMatchDelegate[] inDelegates)
+		public static void ParseXmlNode(XmlNode inNode, string[] inTags, params XmlChildMatchDelegate[] inDelegates)
 		{
 			XmlNodeList nodeList = inNode.ChildNodes;
 			

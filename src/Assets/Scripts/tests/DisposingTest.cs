@@ -59,7 +59,7 @@ namespace Bravelio.Tests
 
 		private void trace(String inString)
 		{
-			Debug.LogError(inString);
+			UnityEngine.Debug.LogError(inString);
 		}
 	}
 }

@@ -134,7 +134,7 @@ public class UnitBehaviour : MonoBehaviour
         initializeBody();
 
         if (isRageAvailable && !unit.IsEnemy &&
-                (unit.Unit != Bravelio.Enums.Unit.BaseUnit))
+                (unit.Unit != Bravelio.Enums.Unit.Base))
         {
             Game.RageStartEvent += onRageStarted;
             Game.RageEndEvent += onRageEnded;
@@ -166,7 +166,7 @@ public class UnitBehaviour : MonoBehaviour
         Health -= inAttackPower;
 
         //NOTE Temp fix
-        if ((unit.Unit == Bravelio.Enums.Unit.BaseUnit) && !unit.IsEnemy)
+        if ((unit.Unit == Bravelio.Enums.Unit.Base) && !unit.IsEnemy)
         {
             GameController.Instance.BaseHarmed(healthProgress);
         }
@@ -235,7 +235,7 @@ public class UnitBehaviour : MonoBehaviour
         private set
         {
             //NOTE Temp fix
-            if ((unit.Unit == Bravelio.Enums.Unit.BaseUnit) && unit.IsEnemy)
+            if ((unit.Unit == Bravelio.Enums.Unit.Base) && unit.IsEnemy)
             {
                 EnemyHealthBehaviour healthBehaviour =
                         gameObject.GetComponentInChildren<EnemyHealthBehaviour>();
@@ -721,7 +721,7 @@ public class UnitBehaviour : MonoBehaviour
 
                         if (unit.Unit == Bravelio.Enums.Unit.Rocket)
                         {
-                            if ((target.Unit.Unit != Bravelio.Enums.Unit.BaseUnit) ||
+                            if ((target.Unit.Unit != Bravelio.Enums.Unit.Base) ||
                                     (targetCount - invisibleTargetCount == 1))
                             {
                                 return target;
@@ -824,7 +824,7 @@ public class UnitBehaviour : MonoBehaviour
 
     private void OnDestroy()
     {
-        if (isRageAvailable && !unit.IsEnemy && (unit.Unit != Bravelio.Enums.Unit.BaseUnit))
+        if (isRageAvailable && !unit.IsEnemy && (unit.Unit != Bravelio.Enums.Unit.Base))
         {
             Game.RageStartEvent -= onRageStarted;
             Game.RageEndEvent -= onRageEnded;

@@ -25,7 +25,7 @@ public class ResourceExistanceTest : ITest
 
     public void Run()
     {
-        allProjectFiles = Directory.GetFiles(Directory.GetCurrentDirectory() + "\\Assets\\Resources", "*", SearchOption.AllDirectories);
+        allProjectFiles = Directory.GetFiles(Path.Combine(UnityEngine.Application.dataPath, "Resources"), "*", SearchOption.AllDirectories);
 
         for (int i = 0; i < allProjectFiles.Length; i++)
             allProjectFiles[i] = allProjectFiles[i].ToLowerInvariant();
@@ -102,7 +102,7 @@ public class ResourceExistanceTest : ITest
 
     private void checkResourceExistance(string src)
     {
-        var newSlashPath = src.Replace('/', '\\').ToLowerInvariant();
+        var newSlashPath = src.Replace('/', Path.DirectorySeparatorChar).ToLowerInvariant();
 
         foreach (var path in allProjectFiles)
         {

@@ -245,7 +245,7 @@ public class GameGUIBehaviour : MonoBehaviour
         Vector3 tmpPosition = new Vector3(0, 0, 10000);
         foreach (UnitInfo unit in units)
         {
-            if (unit.Unit != Unit.NONE && unit.Unit != Unit.Unique)
+            if (unit.Unit != Unit.Null && unit.Unit != Unit.Unique)
             {
                 GameObject gameObject = Instantiate(unitButtonPrefab) as GameObject;
                 gameObject.transform.position = tmpPosition;

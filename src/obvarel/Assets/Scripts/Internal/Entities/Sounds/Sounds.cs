@@ -65,7 +65,7 @@ namespace Bravelio.Entities.Sounds
             }
             else
             {
-                Debug.LogWarning( "No sound: " + inSound );
+                UnityEngine.Debug.LogWarning( "No sound: " + inSound );
             }
         }
 

@@ -8,6 +8,7 @@ namespace Bravelio.Enums {
         LightTransport,
         HeavyTransport,
         Rocket,
+        Picker,
 
         Unique = 100
     }

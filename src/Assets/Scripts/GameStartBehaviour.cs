@@ -1,0 +1,65 @@
+using Bravelio.Ads;
+using Bravelio.Entities.Armies;
+using Bravelio.Entities.Blockers;
+using Bravelio.Entities.Bullets;
+using Bravelio.Entities.Drops;
+using Bravelio.Entities.Ranks;
+using Bravelio.Entities.Skills;
+using Bravelio.Entities.Sounds;
+using Bravelio.IAB;
+using Bravelio.Utils;
+using OnePF;
+using UnityEngine;
+
+/// <summary>
+/// The game's start (the only behaviour of the first scene, "Start"): loads the game data once,
+/// starts billing and the ads, then opens the main menu.
+/// </summary>
+public class GameStartBehaviour : MonoBehaviour
+{
+    #region Constants
+
+    /// <summary>The game data: src/Assets/Resources/data/game.xml.</summary>
+    public const string GAME_DATA = "data/game";
+
+    #endregion
+
+
+    #region Private variables
+
+    private static bool isLoaded;
+
+    #endregion
+
+
+    #region Monobehaviours
+
+    private void Awake()
+    {
+        if (!isLoaded)
+        {
+            isLoaded = true;
+
+            XmlParser.ParseXmlNode(XmlParser.LoadAndGetRoot(GAME_DATA),
+                new string[] { "drops", "blockers", "bullets", "skills", "ranks", "sounds", "armies" },
+                new XmlChildMatchDelegate[] { Drops.Initialize, Blockers.Initialize, Bullets.Initialize,
+                    Skills.Initialize, Ranks.Initialize, Sounds.Initialize, Armies.Initialize });
+
+            OpenIABEventManager.billingSupportedEvent += InAppBilling.OnBillingSupported;
+            OpenIABEventManager.billingNotSupportedEvent += InAppBilling.OnBillingNotSupported;
+            OpenIABEventManager.queryInventorySucceededEvent += InAppBilling.OnQueryInventorySucceeded;
+            OpenIABEventManager.queryInventoryFailedEvent += InAppBilling.OnQueryInventoryFailed;
+            OpenIABEventManager.purchaseSucceededEvent += InAppBilling.OnPurchaseSucceded;
+            OpenIABEventManager.purchaseFailedEvent += InAppBilling.OnPurchaseFailed;
+            OpenIABEventManager.consumePurchaseSucceededEvent += InAppBilling.OnConsumePurchaseSucceeded;
+            OpenIABEventManager.consumePurchaseFailedEvent += InAppBilling.OnConsumePurchaseFailed;
+        }
+
+        InAppBilling.Initialize();
+        AdsManager.Initialize(new AdMobProviderCreator());
+
+        Application.LoadLevel("MainMenu");
+    }
+
+    #endregion
+}

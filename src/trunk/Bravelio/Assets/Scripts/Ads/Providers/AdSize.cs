@@ -1,0 +1,6 @@
+namespace Bravelio.Ads.Providers {
+
+	public enum AdSize {
+		SmartBanner
+	}
+}
