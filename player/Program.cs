@@ -30,6 +30,10 @@ namespace Bravelio.Player
             {
                 Console.Write(session.Execute(line));
             }
+            if (!session.Ended)
+            {
+                session.Execute("quit");
+            }
             return 0;
         }
     }

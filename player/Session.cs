@@ -126,6 +126,7 @@ namespace Bravelio.Player
                 else if (name == "quit" && words.Length == 1)
                 {
                     quit = true;
+                    Application.Quit();
                 }
                 else if (name != "")
                 {
@@ -190,7 +191,9 @@ namespace Bravelio.Player
                 ButtonBehaviour button = go.GetComponent<ButtonBehaviour>();
                 if (button != null && go.collider != null)
                 {
-                    print("object " + describe(button) + at(go.collider.bounds.center));
+                    string states;
+                    string name = describe(button, out states);
+                    print("object " + name + at(go.collider.bounds.center) + states);
                 }
                 DropObjectBehaviour drop = go.GetComponent<DropObjectBehaviour>();
                 DropInfo info = drop != null ? Scenes.get(drop, "drop") as DropInfo : null;
@@ -219,14 +222,15 @@ namespace Bravelio.Player
             return null;
         }
 
-        // E.g. `UnitButton Tank "2" "$150" (creating 40%)`: the kind, what it stands for, its texts, its state.
-        private static string describe(ButtonBehaviour inButton)
+        // E.g. `UnitButton Tank level 1 "2" "$150"`: the kind, what it stands for, its texts; its states (" (creating 40%)").
+        private static string describe(ButtonBehaviour inButton, out string outStates)
         {
             List<string> words = new List<string> { inButton.GetType().Name.Replace("Behaviour", "") };
             object subject = Scenes.get(inButton, "unit") ?? Scenes.get(inButton, "skill") ?? Scenes.get(inButton, "levelEntity");
             if (subject is UnitInfo)
             {
-                words.Add(((UnitInfo)subject).Unit + " level " + (((UnitInfo)subject).UpgradeLevel + 1));
+                UnitInfo unit = (UnitInfo)subject;
+                words.Add(unit.Unit + " stars " + (unit.LevelInfo != null ? unit.UpgradeLevel + 1 : 0));
             }
             else if (subject is SkillInfo)
             {
@@ -274,7 +278,8 @@ namespace Bravelio.Player
             {
                 states.Add("medal " + spriteName(rank));
             }
-            return string.Join(" ", words) + (states.Count > 0 ? " (" + string.Join(", ", states) + ")" : "");
+            outStates = states.Count > 0 ? " (" + string.Join(", ", states) + ")" : "";
+            return string.Join(" ", words);
         }
 
         // The atlas region a sprite shows (its last path part), found by the sprite's frame.

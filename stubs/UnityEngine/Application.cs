@@ -15,9 +15,11 @@ namespace UnityEngine
             Host.pendingLevel = name;
         }
 
+        // The player saves PlayerPrefs when it quits.
         public static void Quit()
         {
             Host.QuitRequested = true;
+            PlayerPrefs.Save();
         }
 
         public static void OpenURL(string url)

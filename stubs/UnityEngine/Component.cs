@@ -8,7 +8,8 @@ namespace UnityEngine
     public class Component : Object
     {
         [NonSerialized]
-        internal GameObject go;
+        private GameObject owner;
+        internal GameObject go { get { return owner; } set { owner = value; } }
 
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go.transform; } }
@@ -92,7 +93,8 @@ namespace UnityEngine
         [NonSerialized]
         internal bool started;
         [NonSerialized]
-        internal List<Coroutine> coroutines = new List<Coroutine>();
+        private List<Coroutine> coroutineList = new List<Coroutine>();
+        internal List<Coroutine> coroutines { get { return coroutineList; } }
 
         // Awake once, then OnEnable when enabled: when the script is added to an active object or its object turns active.
         internal void Wake()

@@ -12,8 +12,8 @@ using OnePF;
 using UnityEngine;
 
 /// <summary>
-/// The game's start (the only behaviour of the first scene, "Start"): loads the game data once,
-/// starts billing and the ads, then opens the main menu.
+/// The game's start (the only behaviour of the first scene, "Start"): loads the game data,
+/// starts billing (its handlers registered once a process) and the ads, then opens the main menu.
 /// </summary>
 public class GameStartBehaviour : MonoBehaviour
 {
@@ -27,7 +27,7 @@ public class GameStartBehaviour : MonoBehaviour
 
     #region Private variables
 
-    private static bool isLoaded;
+    private static bool isRegistered;
 
     #endregion
 
@@ -36,15 +36,14 @@ public class GameStartBehaviour : MonoBehaviour
 
     private void Awake()
     {
-        if (!isLoaded)
+        XmlParser.ParseXmlNode(XmlParser.LoadAndGetRoot(GAME_DATA),
+            new string[] { "drops", "blockers", "bullets", "skills", "ranks", "sounds", "armies" },
+            new XmlChildMatchDelegate[] { Drops.Initialize, Blockers.Initialize, Bullets.Initialize,
+                Skills.Initialize, Ranks.Initialize, Sounds.Initialize, Armies.Initialize });
+
+        if (!isRegistered)
         {
-            isLoaded = true;
-
-            XmlParser.ParseXmlNode(XmlParser.LoadAndGetRoot(GAME_DATA),
-                new string[] { "drops", "blockers", "bullets", "skills", "ranks", "sounds", "armies" },
-                new XmlChildMatchDelegate[] { Drops.Initialize, Blockers.Initialize, Bullets.Initialize,
-                    Skills.Initialize, Ranks.Initialize, Sounds.Initialize, Armies.Initialize });
-
+            isRegistered = true;
             OpenIABEventManager.billingSupportedEvent += InAppBilling.OnBillingSupported;
             OpenIABEventManager.billingNotSupportedEvent += InAppBilling.OnBillingNotSupported;
             OpenIABEventManager.queryInventorySucceededEvent += InAppBilling.OnQueryInventorySucceeded;

@@ -24,7 +24,7 @@ namespace Bravelio.Tests
 			Type[] types = assem.GetTypes();
 			foreach (Type t in types) {
 
-				if (t.IsClass && t.GetInterface((typeof(ITest)).Name) == null) {
+				if (t.IsClass && !t.IsSubclassOf(typeof(Delegate)) && t.GetInterface((typeof(ITest)).Name) == null) {
 					if (t.IsSubclassOf(typeof(MonoBehaviour))) {
 						MethodInfo method = t.GetMethod("OnDestroy", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 						if (method == null) {
