@@ -68,6 +68,8 @@ namespace Bravelio.Player
                 return go;
             };
             Host.Reset();
+            // As a new run of the program: no army or level chosen yet.
+            PlayerInfo.Instance.Dispose();
             Host.LoadScene("Start");
             session.settle();
             return session;
