@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -91,7 +92,8 @@ namespace UnityEngine
             {
                 return null;
             }
-            foreach (string file in Directory.GetFiles(folder, Path.GetFileName(path) + ".*"))
+            // An untyped load of a name that a texture and its atlas XML share gives the texture.
+            foreach (string file in Directory.GetFiles(folder, Path.GetFileName(path) + ".*").OrderBy(f => Path.GetExtension(f) == ".xml"))
             {
                 if (Path.GetFileNameWithoutExtension(file) != Path.GetFileName(path))
                 {
