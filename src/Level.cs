@@ -241,7 +241,7 @@ namespace Bravelio.Entities.Armies
                    	enemy_army = enemy_army,
                    	enemyGenerateTime = enemyGenerateTime,
                    	base_upgrade_level = base_upgrade_level,
-                   	stages = new List<LevelStage>(stages),
+                   	stages = stages.ConvertAll(s => s.Clone()),
                    	blockers = new Dictionary<BlockerInfo, float[]>(blockers),
                    	drops = new Dictionary<DropInfo, float>(drops),
                    	restrictedUnits = new List<Unit>(restrictedUnits),
@@ -537,6 +537,12 @@ namespace Bravelio.Entities.Armies
         {
             randomizer = null;
             units = null;
+        }
+        internal LevelStage Clone()
+        {
+            LevelStage clone = (LevelStage)MemberwiseClone();
+            clone.timeline = null;
+            return clone;
         }
 
         #endregion
