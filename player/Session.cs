@@ -325,6 +325,15 @@ namespace Bravelio.Player
             {
                 print("blockers: " + string.Join(", ", blockers));
             }
+            // What skills leave on the battlefield: raging units (their attack power), darkened ones, clouds, rays, blackouts.
+            List<string> effects = units.Where(u => Scenes.get(u, "rage") != null).Select(u => u.Unit.Unit + " rage " + u.Unit.LevelInfo.AttackPower + "ap x" + Mathf.RoundToInt(u.transform.position.x))
+                .Concat(units.Where(u => Color.black.Equals(Scenes.get(Scenes.get(u, "bodyScript"), "color"))).Select(u => u.Unit.Unit + " dark x" + Mathf.RoundToInt(u.transform.position.x)))
+                .Concat(inObjects.Select(o => (Component)o.GetComponent<CloudBehaviour>() ?? (Component)o.GetComponent<DeathRayBehaviour>() ?? o.GetComponent<BlackoutBehaviour>()).Where(c => c != null)
+                    .Select(c => c.GetType().Name.Replace("Behaviour", "") + " x" + Mathf.RoundToInt(c.transform.position.x))).ToList();
+            if (effects.Count > 0)
+            {
+                print("effects: " + string.Join(", ", effects));
+            }
         }
 
         private static string quote(string inText)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Bravelio.Ads;
 using Bravelio.Entities;
 using Bravelio.Entities.Armies;
+using Bravelio.Entities.Skills;
 using Bravelio.Enums;
 
 namespace Bravelio.Utils
@@ -94,10 +95,17 @@ namespace Bravelio.Utils
             return shells.ContainsKey(inSkill) ? shells[inSkill] : 0;
         }
 
-        /// <summary>Stores the shells the player has of a skill of the current army; inCommit saves them at once.</summary>
+        /// <summary>Stores the shells the player has of a skill of the current army (its skill shows them); inCommit saves them at once.</summary>
         public void SetSkillShells(Skill inSkill, int inShells, bool inCommit)
         {
             Cache.Instance.SetSkillShells(currentArmy.Army, inSkill, inShells);
+            foreach (SkillInfo skill in currentArmy.Skills)
+            {
+                if (skill.Skill == inSkill)
+                {
+                    skill.Shells = inShells;
+                }
+            }
             if (inCommit)
             {
                 Cache.Instance.Commit();
