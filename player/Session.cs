@@ -42,6 +42,7 @@ namespace Bravelio.Player
 
         private readonly StringBuilder output = new StringBuilder();
         private int printed;
+        private int adsSeen;
         private bool quit;
 
         private Session()
@@ -208,6 +209,12 @@ namespace Bravelio.Player
             {
                 battle(objects);
             }
+            // What the ads stand-in was asked since the last screen (the banner shown or hidden, an interstitial).
+            if (AdMobProvider.Calls.Count > adsSeen)
+            {
+                print("ads: " + string.Join(", ", AdMobProvider.Calls.Skip(adsSeen)));
+            }
+            adsSeen = AdMobProvider.Calls.Count;
         }
 
         // The button a text belongs to (its label or another part), if any.
