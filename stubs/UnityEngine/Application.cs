@@ -32,7 +32,7 @@ namespace UnityEngine
     {
         public static int width { get { return 1280; } }
         public static int height { get { return 800; } }
-        public static float dpi { get { return 160; } }
+        public static float dpi { get { return 96; } }  // a desktop monitor
     }
 
     public static class Debug
