@@ -325,6 +325,12 @@ namespace Bravelio.Player
             {
                 print("blockers: " + string.Join(", ", blockers));
             }
+            List<string> bullets = inObjects.Select(o => o.GetComponent<BulletBehaviour>()).Where(b => b != null && b.name == "BulletTrigger")
+                .Select(b => b.Bullet + at(b.transform.position)).ToList();
+            if (bullets.Count > 0)
+            {
+                print("bullets: " + string.Join(", ", bullets));
+            }
         }
 
         private static string quote(string inText)

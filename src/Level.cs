@@ -241,7 +241,7 @@ namespace Bravelio.Entities.Armies
                    	enemy_army = enemy_army,
                    	enemyGenerateTime = enemyGenerateTime,
                    	base_upgrade_level = base_upgrade_level,
-                   	stages = new List<LevelStage>(stages),
+                   	stages = stages.ConvertAll(s => (LevelStage)s.Clone()),
                    	blockers = new Dictionary<BlockerInfo, float[]>(blockers),
                    	drops = new Dictionary<DropInfo, float>(drops),
                    	restrictedUnits = new List<Unit>(restrictedUnits),
@@ -461,7 +461,7 @@ namespace Bravelio.Entities.Armies
 
     #region class LevelStage
 
-    class LevelStage : IDisposable, IComparable
+    class LevelStage : IDisposable, IComparable, ICloneable
     {
         #region LevelStage(XmlNode)
 
@@ -537,6 +537,13 @@ namespace Bravelio.Entities.Armies
         {
             randomizer = null;
             units = null;
+        }
+        public object Clone()
+        {
+            // each play of a level spawns from a timeline of its own
+            LevelStage clone = (LevelStage)MemberwiseClone();
+            clone.timeline = null;
+            return clone;
         }
 
         #endregion

@@ -111,9 +111,11 @@ namespace UnityEngine
                     script.StepCoroutines();
                 }
             }
-            if (Time.deltaTime > 0)
+            // Physics steps no longer than a frame at normal speed (as Unity's fixed steps, whatever the time scale).
+            int steps = (int)Math.Ceiling(Time.deltaTime / FrameTime - 0.001f);
+            for (int i = 0; i < steps; i++)
             {
-                Physics.Step(Time.deltaTime);
+                Physics.Step(Time.deltaTime / steps);
             }
             SendToStarted("LateUpdate");
             GUI.BeginPass();

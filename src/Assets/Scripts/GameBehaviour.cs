@@ -100,6 +100,7 @@ public class GameBehaviour : MonoBehaviour
 		AliveUnits = new List<List<UnitBehaviour>>();
 		AliveUnits.Add(new List<UnitBehaviour>());
 		enemyUnits = new SortedDictionary<int, List<UnitBehaviour>>();
+		EnemyUnits = new List<List<UnitBehaviour>>();
 
 		game = GameCreator.Instance.Game;
 		Bravelio.Entities.Game.Game.StartLevelEvent += onStarted;
