@@ -312,6 +312,12 @@ namespace Bravelio.Player
             print(string.Format(CultureInfo.InvariantCulture, "battle: level {0}, balance {1}, xp {2}, time {3:0.0}, speed {4:0.##}, camera x {5:0} size {6:0}",
                 PlayerInfo.Instance.CurrentLevel.Id + 1, PlayerInfo.Instance.CurrentLevelBudget, PlayerInfo.Instance.CurrentLevelStatistics.XP,
                 Time.time, Time.timeScale, camera.transform.position.x, camera.orthographicSize));
+            FooterBehaviour footer = inObjects.Select(o => o.GetComponent<FooterBehaviour>()).FirstOrDefault(f => f != null);
+            if (footer != null)
+            {
+                Rect bar = (Rect)Scenes.get(footer, "progressHealthFrame"), full = (Rect)Scenes.get(footer, "healthFrame");
+                print("footer: health bar " + Mathf.RoundToInt(full.width > 0 ? 100 * bar.width / full.width : 0) + "%");
+            }
             List<UnitBehaviour> units = inObjects.Select(o => o.GetComponent<UnitBehaviour>()).Where(u => u != null && u.Unit != null)
                 .OrderBy(u => u.transform.position.x).ToList();
             foreach (bool enemy in new[] { false, true })
@@ -326,7 +332,8 @@ namespace Bravelio.Player
                 print("blockers: " + string.Join(", ", blockers));
             }
             List<string> bullets = inObjects.Select(o => o.GetComponent<BulletBehaviour>()).Where(b => b != null && b.name == "BulletTrigger")
-                .Select(b => b.Bullet + at(b.transform.position)).ToList();
+                .Select(b => b.Bullet + at(b.transform.position))
+                .Concat(inObjects.Where(o => o.GetComponent<ExplosionBehaviour>() != null).Select(o => "Explosion" + at(o.transform.position))).ToList();
             if (bullets.Count > 0)
             {
                 print("bullets: " + string.Join(", ", bullets));

@@ -215,7 +215,7 @@ namespace UnityEngine
         public RigidbodyConstraints constraints { get; set; }
 
         // Gravity and drag, the frozen axes, the move, then resting on top of static solid colliders.
-        internal void Step(float dt, List<Collider> statics)
+        internal void Step(float dt, List<Collider> statics, Bounds[] staticBounds)
         {
             Vector3 v = velocity;
             if (useGravity)
@@ -244,10 +244,10 @@ namespace UnityEngine
                 return;
             }
             float top = float.NegativeInfinity;
-            foreach (Collider ground in statics)
+            for (int i = 0; i < statics.Count; i++)
             {
                 float height;
-                if (ground.bounds.Intersects(body) && ground.SurfaceHeight(body.center.x, body.center.z, out height)
+                if (staticBounds[i].Intersects(body) && statics[i].SurfaceHeight(body.center.x, body.center.z, out height)
                     && height > body.min.y && height <= body.max.y)
                 {
                     top = Math.Max(top, height);
@@ -342,12 +342,14 @@ namespace UnityEngine
         {
             List<Collider> colliders = LiveColliders();
             List<Collider> statics = colliders.FindAll(c => !c.isTrigger && c.attachedRigidbody == null);
+            // Static colliders do not move while the bodies do.
+            Bounds[] staticBounds = statics.ConvertAll(c => c.bounds).ToArray();
             foreach (GameObject go in Host.objects.ToArray())
             {
                 Rigidbody body = go.activeInHierarchy ? go.GetComponent<Rigidbody>() : null;
                 if (body != null && !body.isKinematic)
                 {
-                    body.Step(dt, statics);
+                    body.Step(dt, statics, staticBounds);
                 }
             }
 
