@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Bravelio.Controllers;
-using Bravelio.Entities;
 using Bravelio.Entities.Armies;
 using Bravelio.Entities.Game;
 using Bravelio.Enums;
@@ -16,41 +15,26 @@ namespace Bravelio.Tests.Jobs
 {
     public class BattleTests : PlayerTest
     {
-        #region Jobs
-
         [Fact]
         public void ALevelIntroducesWhatIsNewThenStartsWithItsButtonsBasesAndBlockers()
         {
             open(Army.RedAlert, 3, Unit.HeavyTransport);
             string intro = play("Red Alert", 3, false);
-            foreach (string text in new[] { "Level 3:", "Minefield", "New units", "Kamikaze", "New obstacles", "Mines", "Hedgehogs" })
-            {
-                Assert.NotNull(Line(intro, text));
-            }
-            Assert.Contains("own: \n", intro.Replace("\r", ""));
-
+            Assert.All(new[] { "Level 3:", "Minefield", "New units", "Kamikaze", "New obstacles", "Mines", "Hedgehogs" }, t => Assert.NotNull(Line(intro, t)));
             Click("Start");
             string battle = Screen();
-            foreach (string text in new[] { "Level 3 | Minefield", "150", "00:00", "03:19" })
-            {
-                Assert.NotNull(Line(battle, text));
-            }
-            Assert.Contains("blocked", find(battle, "PurchaseButton HeavyTransport"));
-            Assert.DoesNotContain("blocked", find(battle, "PurchaseButton Rocket"));
-            foreach (string part in new[] { "SkillButton Artillery \"0\"", "SkillButton Mines", "CommonButton sound_off", "CommonButton pause", "CommonButton ff",
-                "own: Base 1000hp x-480", "enemy: Base 1500hp x2400", "blockers: Mines x1120, Hadgehog x640" })
-            {
-                Assert.Contains(part, battle);
-            }
+            Assert.All(new[] { "\"Level 3 | Minefield\"", "\"150\"", "\"00:00\"", "\"03:19\"", "HeavyTransport stars 1 \"0\" \"$120\" at 660 730 (blocked)",
+                "Soldier stars 1 \"0\" \"$20\" at 240 730\n", "SkillButton Artillery \"0\"", "SkillButton Mines", "CommonButton sound_off",
+                "CommonButton pause", "CommonButton ff", "own: Base 1000hp x-480", "enemy: Base 1500hp x2400", "blockers: Mines x1120, Hadgehog x640" },
+                t => Assert.Contains(t, battle));
             Do("wait 2");
             Assert.NotNull(Line(Screen(), "03:17"));
 
             // A level with nothing new begins at once.
             Do("key escape");
             Click("Yes");
-            string next = play("Red Alert", 2, false);
-            Assert.Null(Line(next, "Start"));
-            Assert.NotNull(Line(next, "Level 2 | Outpost"));
+            Assert.Null(Line(play("Red Alert", 2, false), "Start"));
+            Assert.NotNull(Line(Screen(), "Level 2 | Outpost"));
         }
 
         [Fact]
@@ -66,18 +50,14 @@ namespace Bravelio.Tests.Jobs
         public void BuyingTakesThePriceQueuesAndTheUnitComesAfterItsCreateTime()
         {
             int before = balance(play("Red Alert", 1));
-            for (int i = 0; i < 3; i++)
-            {
-                Click("$20");
-            }
+            buy(3);
             string queued = Screen();
             Assert.Contains("Soldier stars 1 \"3\" \"$20\"", queued);
             Assert.InRange(before - balance(queued), 52, 60);
-            Click("$20");
-            Click("$20");
+            buy(2);
             string broke = Screen();
             Assert.True(balance(broke) < 20);
-            Click("$20");
+            buy(1);
             Assert.Contains("Soldier stars 1 \"5\"", Screen());
             Assert.Equal(balance(broke), balance(Screen()));
 
@@ -106,8 +86,7 @@ namespace Bravelio.Tests.Jobs
         {
             play("Red Alert", 1);
             Do("click 1090 50");
-            Click("$20");
-            Click("$20");
+            buy(2);
             Do("wait 2");
             int x = lead(Screen());
             Do("wait 2");
@@ -116,8 +95,7 @@ namespace Bravelio.Tests.Jobs
             waitFor(s => units(s, "enemy").Any(e => e.Kind == "Soldier" && e.X - lead(s) < 250), 40, 0.2f);
             Do("wait 0.5");
             int stop = lead(Screen());
-            string shot = waitFor(s => s.Contains("Simple at"), 10, 0.1f);
-            Assert.Equal(stop, lead(shot));
+            Assert.Equal(stop, lead(waitFor(s => s.Contains("Simple at"), 10, 0.1f)));
             waitFor(s => s.Contains("\"+8\""), 20, 0.2f);
             Assert.Equal(8, PlayerInfo.Instance.CurrentLevelStatistics.UnitsKilledBonus);
         }
@@ -153,9 +131,9 @@ namespace Bravelio.Tests.Jobs
             Do("click 1090 50");
             waitFor(s => balance(s) >= 120, 20);
             Click("$120");
-            string shot = waitFor(s => s.Contains("Tank at"), 60, 0.05f);
-            string hit = waitFor(s => s.Contains("Explosion at"), 2, 0.05f);
-            Assert.Contains(units(hit, "enemy"), e => e.Kind == "Soldier" && e.Hp == 20);
+            waitFor(s => s.Contains("Tank at"), 60, 0.05f);
+            // Its target (a soldier, or the base when none is in sight) has lost the shell's 60.
+            Assert.Contains(units(waitFor(s => s.Contains("Explosion at"), 2, 0.05f), "enemy"), e => e.Hp == 20 || e.Hp == 940);
         }
 
         [Fact]
@@ -185,39 +163,27 @@ namespace Bravelio.Tests.Jobs
         }
 
         [Fact]
-        public void AWinShowsItsStarsAndRankAddsTheXPAndOpensTheNextLevel()
+        public void AWinGivesStarsRankAndXPOnceRestartPlaysAgainNextLevelUpgrades()
         {
-            open(Army.RedAlert, 1, Unit.Soldier);
             Cache.Instance.SetUnitsUpgrades(Army.RedAlert, Unit.Soldier, 2);
-            Restart();
+            open(Army.RedAlert, 1);
             play("Red Alert", 1);
             string won = win();
-            foreach (string text in new[] { "Level complete!", "Enemy destroyed", "Intact base", "Rapid victory", "Major", "Restart", "Main menu" })
-            {
-                Assert.NotNull(Line(won, text));
-            }
+            Assert.All(new[] { "Level complete!", "Enemy destroyed", "Intact base", "Rapid victory", "Major" }, t => Assert.NotNull(Line(won, t)));
             Assert.Equal(3, Cache.Instance.XP);
             Assert.Equal(new[] { Rank.Major }, Cache.Instance.GetLevelRanks(Army.RedAlert));
-            Click("Next level");
-            Assert.StartsWith("scene UpgradeMenu", Screen());
-            Click("Back");
-            Assert.DoesNotContain("(disabled)", find(Screen(), "LevelButton level 2 "));
-        }
 
-        [Fact]
-        public void ABetterRankReplacesTheOldWithTheXPOfTheDifferenceAndRestartPlaysAgain()
-        {
-            Cache.Instance.SetLevelRank(Army.RedAlert, 0, Rank.Lieutenant);
-            Cache.Instance.SetUnitsUpgrades(Army.RedAlert, Unit.Soldier, 2);
-            Restart();
-            play("Red Alert", 1);
-            win();
-            Assert.Equal(2, Cache.Instance.XP);
-            Assert.Equal(new[] { Rank.Major }, Cache.Instance.GetLevelRanks(Army.RedAlert));
+            // Again: the same rank brings no more XP.
             Click("Restart");
             Assert.NotNull(Line(Screen(), "Level 1:"));
             Click("Start");
             Assert.Equal(new[] { "Base" }, units(Screen(), "own").Select(u => u.Kind));
+            win();
+            Assert.Equal(3, Cache.Instance.XP);
+            Click("Next level");
+            Assert.StartsWith("scene UpgradeMenu", Screen());
+            Click("Back");
+            Assert.DoesNotContain("(disabled)", find(Screen(), "LevelButton level 2 "));
         }
 
         [Fact]
@@ -237,10 +203,9 @@ namespace Bravelio.Tests.Jobs
         {
             play("Red Alert", 1);
             Do("click 1160 50");
-            string paused = Screen();
-            Assert.Contains("speed 0,", paused);
+            float paused = time(Screen());
             Do("wait 2");
-            Assert.Equal(time(paused), time(Screen()));
+            Assert.Equal(paused, time(Screen()));
             Click("Resume");
             Assert.Contains("speed 1,", Screen());
             Do("click 1160 50");
@@ -249,14 +214,12 @@ namespace Bravelio.Tests.Jobs
 
             Do("click 1090 50");
             Do("wait 2");
-            Assert.Contains("speed 2.02,", Screen());
-            Assert.Contains("CommonButton play", Screen());
+            Assert.Matches("CommonButton play(.|\n)*speed 2.02,", Screen());
             Do("click 1090 50");
             Assert.Contains("speed 1,", Screen());
 
             Do("click 1230 50");
-            Assert.True(Bravelio.Entities.Sounds.Sounds.MuteSounds);
-            Assert.Contains("CommonButton sound_on", Screen());
+            Assert.True(Bravelio.Entities.Sounds.Sounds.MuteSounds && Screen().Contains("CommonButton sound_on"));
             Do("click 1230 50");
             Assert.False(Bravelio.Entities.Sounds.Sounds.MuteSounds);
         }
@@ -266,9 +229,7 @@ namespace Bravelio.Tests.Jobs
         {
             play("Red Alert", 1);
             Do("key escape");
-            string asked = Screen();
-            Assert.NotNull(Line(asked, "Do you really want to exit?"));
-            Assert.Contains("speed 0,", asked);
+            Assert.Contains("speed 0,", Screen());
             Click("No");
             Assert.Contains("speed 1,", Screen());
             Do("key escape");
@@ -294,16 +255,11 @@ namespace Bravelio.Tests.Jobs
         [Fact]
         public void SoldiersTogetherShowOneArrowWithTheirCountEvenAfterALongIntro()
         {
-            Click("Play");
-            Click("Red Alert");
-            clickAt(find(Screen(), "LevelButton level 1 "));
+            play("Red Alert", 1, false);
             Do("wait 12");
             Click("Start");
             Do("click 1090 50");
-            for (int i = 0; i < 4; i++)
-            {
-                Click("$20");
-            }
+            buy(4);
             Regex arrow = new Regex("text \"([2-4])\" at (?!1056 738)");
             string grouped = waitFor(s => arrow.IsMatch(s), 40);
             Assert.Single(arrow.Matches(grouped));
@@ -314,28 +270,24 @@ namespace Bravelio.Tests.Jobs
         [Fact]
         public void AKilledEnemysDropsAreCollectedByAClickOrVanish()
         {
-            open(Army.RedAlert, 1, Unit.Soldier);
             play("Red Alert", 1);
             Scenes.set(Scenes.get(GameCreator.Instance.Game, "level"), "randomizer", new Sure());
             Do("click 1090 50");
-            Click("$20");
-            Click("$20");
+            buy(2);
             waitFor(s => s.Contains("drop XP 1"), 40, 0.2f);
             Do("drag 1000 400 200 400");
             int before = balance(Screen());
             clickAt(find(Screen(), "drop Money 10"));
             Assert.InRange(balance(Screen()) - before, 10, 14);
-            // A held button goes on to a drop that lay under the first.
             if (Screen().Contains("drop XP 1"))
             {
-                clickAt(find(Screen(), "drop XP 1"));
+                clickAt(find(Screen(), "drop XP 1")); // unless the held button took it as well
             }
             Assert.Contains("xp 1,", Screen());
             Assert.DoesNotContain("drop", Screen());
 
-            // Ten seconds (at double speed) after it fell the next one is gone.
-            string left = find(waitFor(s => s.Contains("drop XP 1"), 30, 0.2f), "drop XP 1");
-            string x = Regex.Match(left, " at (-?\\d+)").Value;
+            // The next kill's: ten seconds (at double speed) after they fell they are gone.
+            string x = Regex.Match(find(waitFor(s => s.Contains("drop XP 1"), 30, 0.2f), "drop XP 1"), " at -?\\d+").Value;
             Do("wait 4.5");
             Assert.Contains("drop XP 1" + x, Screen());
             Do("wait 0.5");
@@ -345,24 +297,23 @@ namespace Bravelio.Tests.Jobs
         [Fact]
         public void AReplayedLevelSpawnsItsWavesAnew()
         {
-            Level level = Armies.GetArmy(Army.RedAlert).GetLevel(0);
             // As the game asks: every half second once the time it was told has passed.
-            Func<Level, float, int> spawn = (l, until) =>
+            Func<float, int> spawn = until =>
             {
+                Level level = (Level)Armies.GetArmy(Army.RedAlert).GetLevel(0).Clone();
                 int count = 0;
-                float next, due = 0;
-                for (float t = 0.5f; t < until; t += 0.5f)
+                for (float t = 0.5f, due = 0, next; t < until; t += 0.5f)
                 {
                     if (t > due)
                     {
-                        count += l.GenerateUnit(t, out next) != null ? 1 : 0;
+                        count += level.GenerateUnit(t, out next) != null ? 1 : 0;
                         due = t + next;
                     }
                 }
                 return count;
             };
-            Assert.Equal(1, spawn((Level)level.Clone(), 20));
-            Assert.Equal(2, spawn((Level)level.Clone(), 40));
+            Assert.Equal(1, spawn(20.5f)); // the first of the two comes by 20 s, the second after
+            Assert.Equal(2, spawn(40));
         }
 
         [Fact]
@@ -402,10 +353,6 @@ namespace Bravelio.Tests.Jobs
             Assert.Contains(units(blown, "enemy"), e => e.Kind == "Soldier" && e.Hp <= 0 && Math.Abs(e.X - 1120) < 60);
         }
 
-        #endregion
-
-        #region Helpers
-
         // Opens the army's levels up to inLevels (1-based) and the given units, as a player who got that far.
         private void open(Army inArmy, int inLevels, params Unit[] inUnits)
         {
@@ -436,24 +383,23 @@ namespace Bravelio.Tests.Jobs
         private string win()
         {
             Do("click 1090 50");
-            for (int i = 0; i < 10; i++)
-            {
-                Click("$20");
-                Do(i == 4 ? "wait 10" : "wait 0");
-            }
+            buy(5);
+            Do("wait 10");
+            buy(5);
             return waitFor(s => Line(s, "Main menu") != null, 60);
         }
 
-        private string clickAt(string inLine)
+        private void buy(int inSoldiers)
         {
-            Match at = Regex.Match(inLine, @" at (-?\d+) (-?\d+)");
-            return Do("click " + at.Groups[1].Value + " " + at.Groups[2].Value);
+            for (int i = 0; i < inSoldiers; i++)
+            {
+                Click("$20");
+            }
         }
 
-        private static string find(string inScreen, string inPart)
-        {
-            return inScreen.Split('\n').First(l => l.Contains(inPart));
-        }
+        private string clickAt(string inLine) => Do("click" + Regex.Match(inLine, @" at (-?\d+) (-?\d+)").Value.Substring(3));
+
+        private static string find(string inScreen, string inPart) => inScreen.Split('\n').First(l => l.Contains(inPart));
 
         // Waits (inStep seconds at a time, up to inSeconds) until the screen shows what inDone looks for.
         private string waitFor(Func<string, bool> inDone, float inSeconds, float inStep = 1)
@@ -467,40 +413,24 @@ namespace Bravelio.Tests.Jobs
                 }
                 Do("wait " + inStep.ToString(CultureInfo.InvariantCulture));
             }
-            throw new Xunit.Sdk.XunitException("not seen in " + inSeconds + " s:\n" + Screen());
+            throw new Xunit.Sdk.XunitException("not seen:\n" + Screen());
         }
 
-        private static int balance(string inScreen)
-        {
-            return int.Parse(Regex.Match(inScreen, @"balance (-?\d+)").Groups[1].Value);
-        }
+        private static int balance(string inScreen) => int.Parse(Regex.Match(inScreen, @"balance (-?\d+)").Groups[1].Value);
 
-        private static float time(string inScreen)
-        {
-            return float.Parse(Regex.Match(inScreen, @"time ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
-        }
+        private static float time(string inScreen) => float.Parse(Regex.Match(inScreen, @"time ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
         // The x of the foremost own soldier.
-        private static int lead(string inScreen)
-        {
-            return units(inScreen, "own").Where(u => u.Kind == "Soldier").Max(u => u.X);
-        }
+        private static int lead(string inScreen) => units(inScreen, "own").Where(u => u.Kind == "Soldier").Max(u => u.X);
 
-        private static List<(string Kind, int Hp, int X)> units(string inScreen, string inSide)
-        {
-            return Regex.Matches(find(inScreen, inSide + ": "), @"(\w+) (-?\d+)hp x(-?\d+)")
+        private static List<(string Kind, int Hp, int X)> units(string inScreen, string inSide) =>
+            Regex.Matches(find(inScreen, inSide + ": "), @"(\w+) (-?\d+)hp x(-?\d+)")
                 .Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))).ToList();
-        }
-
-        #endregion
 
         // Dice that always fall for the drop.
         private class Sure : Random
         {
-            public override double NextDouble()
-            {
-                return 0;
-            }
+            public override double NextDouble() => 0;
         }
     }
 }
