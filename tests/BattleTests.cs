@@ -61,9 +61,9 @@ namespace Bravelio.Tests.Jobs
             Assert.Contains("Soldier stars 1 \"5\"", Screen());
             Assert.Equal(balance(broke), balance(Screen()));
 
-            Assert.DoesNotContain("Soldier", find(Screen(), "own:"));
+            Assert.DoesNotContain("Soldier", LineWith(Screen(), "own:"));
             Do("wait 2");
-            Assert.Single(units(Screen(), "own"), u => u.Kind == "Soldier");
+            Assert.Single(Units(Screen(), "own"), u => u.Kind == "Soldier");
             Assert.Contains("Soldier stars 1 \"4\"", Screen());
         }
 
@@ -75,8 +75,8 @@ namespace Bravelio.Tests.Jobs
             Do("click 1090 50");
             foreach (int[] stage in new[] { new[] { 38, 2 }, new[] { 78, 5 }, new[] { 108, 8 }, new[] { 138, 11 } })
             {
-                screen = waitFor(s => time(s) - start > stage[0], 60, 0.5f);
-                int come = units(screen, "enemy").Count(u => u.Kind != "Base" && u.Hp > 0) + PlayerInfo.Instance.CurrentLevelStatistics.UnitsKilled;
+                screen = WaitFor(s => time(s) - start > stage[0], 60, 0.5f);
+                int come = Units(screen, "enemy").Count(u => u.Kind != "Base" && u.Hp > 0) + PlayerInfo.Instance.CurrentLevelStatistics.UnitsKilled;
                 Assert.Equal(stage[1], come);
             }
         }
@@ -92,11 +92,11 @@ namespace Bravelio.Tests.Jobs
             Do("wait 2");
             Assert.True(lead(Screen()) > x + 100);
 
-            waitFor(s => units(s, "enemy").Any(e => e.Kind == "Soldier" && e.X - lead(s) < 250), 40, 0.2f);
+            WaitFor(s => Units(s, "enemy").Any(e => e.Kind == "Soldier" && e.X - lead(s) < 250), 40, 0.2f);
             Do("wait 0.5");
             int stop = lead(Screen());
-            Assert.Equal(stop, lead(waitFor(s => s.Contains("Simple at"), 10, 0.1f)));
-            waitFor(s => s.Contains("\"+8\""), 20, 0.2f);
+            Assert.Equal(stop, lead(WaitFor(s => s.Contains("Simple at"), 10, 0.1f)));
+            WaitFor(s => s.Contains("\"+8\""), 20, 0.2f);
             Assert.Equal(8, PlayerInfo.Instance.CurrentLevelStatistics.UnitsKilledBonus);
         }
 
@@ -106,9 +106,9 @@ namespace Bravelio.Tests.Jobs
             open(Army.RedAlert, 1, Unit.Rocket);
             play("Red Alert", 1);
             Do("click 1090 50");
-            waitFor(s => balance(s) >= 150, 20);
+            WaitFor(s => balance(s) >= 150, 20);
             Click("$150");
-            waitFor(s => s.Contains("Rocket at"), 60, 0.1f);
+            WaitFor(s => s.Contains("Rocket at"), 60, 0.1f);
             List<int> heights = new List<int>();
             string screen;
             while ((screen = Screen()).Contains("Rocket at"))
@@ -120,7 +120,7 @@ namespace Bravelio.Tests.Jobs
             int top = heights.IndexOf(heights.Min());
             Assert.True(top > 0 && top < heights.Count - 1, string.Join(" ", heights));
             Assert.Contains("Explosion at", screen);
-            Assert.Contains(units(screen, "enemy"), e => e.Kind == "Soldier" && e.Hp < 0);
+            Assert.Contains(Units(screen, "enemy"), e => e.Kind == "Soldier" && e.Hp < 0);
         }
 
         [Fact]
@@ -129,11 +129,11 @@ namespace Bravelio.Tests.Jobs
             open(Army.RedAlert, 1, Unit.HeavyTransport);
             play("Red Alert", 1);
             Do("click 1090 50");
-            waitFor(s => balance(s) >= 120, 20);
+            WaitFor(s => balance(s) >= 120, 20);
             Click("$120");
-            waitFor(s => s.Contains("Tank at"), 60, 0.05f);
+            WaitFor(s => s.Contains("Tank at"), 60, 0.05f);
             // Its target (a soldier, or the base when none is in sight) has lost the shell's 60.
-            Assert.Contains(units(waitFor(s => s.Contains("Explosion at"), 2, 0.05f), "enemy"), e => e.Hp == 20 || e.Hp == 940);
+            Assert.Contains(Units(WaitFor(s => s.Contains("Explosion at"), 2, 0.05f), "enemy"), e => e.Hp == 20 || e.Hp == 940);
         }
 
         [Fact]
@@ -144,10 +144,10 @@ namespace Bravelio.Tests.Jobs
             play("Call of Duty", 1);
             Do("click 1090 50");
             Do("click 80 80");
-            string burning = waitFor(s => s.Contains("FireStream at") && units(s, "enemy").Any(e => e.Hp < 100 && e.Hp > 0), 40, 0.2f);
-            int x = units(burning, "enemy").First(e => e.Hp < 100).X;
+            string burning = WaitFor(s => s.Contains("FireStream at") && Units(s, "enemy").Any(e => e.Hp < 100 && e.Hp > 0), 40, 0.2f);
+            int x = Units(burning, "enemy").First(e => e.Hp < 100).X;
             Do("wait 1.5");
-            int hp = units(Screen(), "enemy").First(e => e.X == x).Hp;
+            int hp = Units(Screen(), "enemy").First(e => e.X == x).Hp;
             Assert.True(hp % 20 == 0 && hp < 60, "hp " + hp);
         }
 
@@ -177,13 +177,13 @@ namespace Bravelio.Tests.Jobs
             Click("Restart");
             Assert.NotNull(Line(Screen(), "Level 1:"));
             Click("Start");
-            Assert.Equal(new[] { "Base" }, units(Screen(), "own").Select(u => u.Kind));
+            Assert.Equal(new[] { "Base" }, Units(Screen(), "own").Select(u => u.Kind));
             win();
             Assert.Equal(3, Cache.Instance.XP);
             Click("Next level");
             Assert.StartsWith("scene UpgradeMenu", Screen());
             Click("Back");
-            Assert.DoesNotContain("(disabled)", find(Screen(), "LevelButton level 2 "));
+            Assert.DoesNotContain("(disabled)", LineWith(Screen(), "LevelButton level 2 "));
         }
 
         [Fact]
@@ -191,9 +191,9 @@ namespace Bravelio.Tests.Jobs
         {
             play("Red Alert", 1);
             Do("click 1090 50");
-            string harmed = waitFor(s => !s.Contains("own: Base 1000hp"), 60);
+            string harmed = WaitFor(s => !s.Contains("own: Base 1000hp"), 60);
             Assert.DoesNotContain("health bar 100%", harmed);
-            waitFor(s => Line(s, "Game over") != null, 60);
+            WaitFor(s => Line(s, "Game over") != null, 60);
             Click("Main menu");
             Assert.StartsWith("scene MainMenu", Screen());
         }
@@ -261,10 +261,10 @@ namespace Bravelio.Tests.Jobs
             Do("click 1090 50");
             buy(4);
             Regex arrow = new Regex("text \"([2-4])\" at (?!1056 738)");
-            string grouped = waitFor(s => arrow.IsMatch(s), 40);
+            string grouped = WaitFor(s => arrow.IsMatch(s), 40);
             Assert.Single(arrow.Matches(grouped));
             int count = int.Parse(arrow.Match(grouped).Groups[1].Value);
-            Assert.True(units(grouped, "own").GroupBy(u => u.X / 10).Max(g => g.Count()) >= count);
+            Assert.True(Units(grouped, "own").GroupBy(u => u.X / 10).Max(g => g.Count()) >= count);
         }
 
         [Fact]
@@ -274,20 +274,20 @@ namespace Bravelio.Tests.Jobs
             Scenes.set(Scenes.get(GameCreator.Instance.Game, "level"), "randomizer", new Sure());
             Do("click 1090 50");
             buy(2);
-            waitFor(s => s.Contains("drop XP 1"), 40, 0.2f);
+            WaitFor(s => s.Contains("drop XP 1"), 40, 0.2f);
             Do("drag 1000 400 200 400");
             int before = balance(Screen());
-            clickAt(find(Screen(), "drop Money 10"));
+            ClickOn("drop Money 10");
             Assert.InRange(balance(Screen()) - before, 10, 14);
             if (Screen().Contains("drop XP 1"))
             {
-                clickAt(find(Screen(), "drop XP 1")); // unless the held button took it as well
+                ClickOn("drop XP 1"); // unless the held button took it as well
             }
             Assert.Contains("xp 1,", Screen());
             Assert.DoesNotContain("drop", Screen());
 
             // The next kill's: ten seconds (at double speed) after they fell they are gone.
-            string x = Regex.Match(find(waitFor(s => s.Contains("drop XP 1"), 30, 0.2f), "drop XP 1"), " at -?\\d+").Value;
+            string x = Regex.Match(LineWith(WaitFor(s => s.Contains("drop XP 1"), 30, 0.2f), "drop XP 1"), " at -?\\d+").Value;
             Do("wait 4.5");
             Assert.Contains("drop XP 1" + x, Screen());
             Do("wait 0.5");
@@ -322,12 +322,12 @@ namespace Bravelio.Tests.Jobs
             open(Army.RedAlert, 5);
             play("Red Alert", 5);
             Do("click 1090 50");
-            Func<string, bool> held = s => units(s, "enemy").Any(e => e.Kind == "Soldier" && Math.Abs(e.X - 1727) < 3);
-            waitFor(held, 60);
+            Func<string, bool> held = s => Units(s, "enemy").Any(e => e.Kind == "Soldier" && Math.Abs(e.X - 1727) < 3);
+            WaitFor(held, 60);
             Do("wait 3");
             Assert.True(held(Screen()));
-            string broken = waitFor(s => !s.Contains("Barbwire"), 60);
-            Assert.Contains(units(broken, "enemy"), e => e.Kind == "HeavyTransport" && e.X < 1800);
+            string broken = WaitFor(s => !s.Contains("Barbwire"), 60);
+            Assert.Contains(Units(broken, "enemy"), e => e.Kind == "HeavyTransport" && e.X < 1800);
             Do("wait 3");
             Assert.False(held(Screen()));
         }
@@ -338,9 +338,9 @@ namespace Bravelio.Tests.Jobs
             play("Red Alert", 1);
             GameController.Instance.CreateUnit(Unit.Soldier, false, new UnityEngine.Vector3(200, 0, 50));
             GameController.Instance.CreateUnit(Unit.Soldier, true, new UnityEngine.Vector3(264, 0, 50));
-            string met = waitFor(s => units(s, "enemy")[0].Hp < 80, 2, 0.1f);
+            string met = WaitFor(s => Units(s, "enemy")[0].Hp < 80, 2, 0.1f);
             Assert.DoesNotContain("Simple at", met);
-            Assert.Equal(0, units(met, "enemy")[0].Hp % 10);
+            Assert.Equal(0, Units(met, "enemy")[0].Hp % 10);
         }
 
         [Fact]
@@ -349,8 +349,8 @@ namespace Bravelio.Tests.Jobs
             open(Army.RedAlert, 3);
             play("Red Alert", 3);
             Do("click 1090 50");
-            string blown = waitFor(s => !s.Contains("Mines x1120"), 60, 0.1f);
-            Assert.Contains(units(blown, "enemy"), e => e.Kind == "Soldier" && e.Hp <= 0 && Math.Abs(e.X - 1120) < 60);
+            string blown = WaitFor(s => !s.Contains("Mines x1120"), 60, 0.1f);
+            Assert.Contains(Units(blown, "enemy"), e => e.Kind == "Soldier" && e.Hp <= 0 && Math.Abs(e.X - 1120) < 60);
         }
 
         // Opens the army's levels up to inLevels (1-based) and the given units, as a player who got that far.
@@ -371,7 +371,7 @@ namespace Bravelio.Tests.Jobs
         {
             Click("Play");
             Click(inArmy);
-            clickAt(find(Screen(), "LevelButton level " + inLevel + " "));
+            ClickOn("LevelButton level " + inLevel + " ");
             if (inStart && Line(Screen(), "Start") != null)
             {
                 Click("Start");
@@ -386,7 +386,7 @@ namespace Bravelio.Tests.Jobs
             buy(5);
             Do("wait 10");
             buy(5);
-            return waitFor(s => Line(s, "Main menu") != null, 60);
+            return WaitFor(s => Line(s, "Main menu") != null, 60);
         }
 
         private void buy(int inSoldiers)
@@ -397,35 +397,12 @@ namespace Bravelio.Tests.Jobs
             }
         }
 
-        private string clickAt(string inLine) => Do("click" + Regex.Match(inLine, @" at (-?\d+) (-?\d+)").Value.Substring(3));
-
-        private static string find(string inScreen, string inPart) => inScreen.Split('\n').First(l => l.Contains(inPart));
-
-        // Waits (inStep seconds at a time, up to inSeconds) until the screen shows what inDone looks for.
-        private string waitFor(Func<string, bool> inDone, float inSeconds, float inStep = 1)
-        {
-            for (float t = 0; t <= inSeconds; t += inStep)
-            {
-                string screen = Screen();
-                if (inDone(screen))
-                {
-                    return screen;
-                }
-                Do("wait " + inStep.ToString(CultureInfo.InvariantCulture));
-            }
-            throw new Xunit.Sdk.XunitException("not seen:\n" + Screen());
-        }
-
         private static int balance(string inScreen) => int.Parse(Regex.Match(inScreen, @"balance (-?\d+)").Groups[1].Value);
 
         private static float time(string inScreen) => float.Parse(Regex.Match(inScreen, @"time ([\d.]+)").Groups[1].Value, CultureInfo.InvariantCulture);
 
         // The x of the foremost own soldier.
-        private static int lead(string inScreen) => units(inScreen, "own").Where(u => u.Kind == "Soldier").Max(u => u.X);
-
-        private static List<(string Kind, int Hp, int X)> units(string inScreen, string inSide) =>
-            Regex.Matches(find(inScreen, inSide + ": "), @"(\w+) (-?\d+)hp x(-?\d+)")
-                .Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))).ToList();
+        private static int lead(string inScreen) => Units(inScreen, "own").Where(u => u.Kind == "Soldier").Max(u => u.X);
 
         // Dice that always fall for the drop.
         private class Sure : Random

@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text.RegularExpressions;
 using Bravelio.Enums;
 using Bravelio.Utils;
 using Xunit;
@@ -73,13 +71,13 @@ namespace Bravelio.Tests.Jobs
             rank(Rank.Major, Rank.Captain);
             openLevels();
             string levels = Screen();
-            Assert.Contains("\"Major\" at", line(levels, "level 1 "));
-            Assert.EndsWith("(medal major)", line(levels, "level 1 "));
-            Assert.Contains("\"Captain\"", line(levels, "level 2 "));
-            Assert.DoesNotContain("disabled", line(levels, "level 3 "));
-            Assert.Contains("(disabled)", line(levels, "level 4 "));
+            Assert.Contains("\"Major\" at", LineWith(levels, "level 1 "));
+            Assert.EndsWith("(medal major)", LineWith(levels, "level 1 "));
+            Assert.Contains("\"Captain\"", LineWith(levels, "level 2 "));
+            Assert.DoesNotContain("disabled", LineWith(levels, "level 3 "));
+            Assert.Contains("(disabled)", LineWith(levels, "level 4 "));
 
-            clickOn("level 4 ");
+            ClickOn("level 4 ");
             Assert.StartsWith("scene LevelsMenu", Screen());
             Click("Upgrade");
             Assert.StartsWith("scene UpgradeMenu", Screen());
@@ -89,7 +87,7 @@ namespace Bravelio.Tests.Jobs
             Assert.Null(PlayerInfo.Instance.CurrentArmy);
 
             Click("Red Alert");
-            clickOn("level 3 ");
+            ClickOn("level 3 ");
             Assert.Contains("battle: level 3,", Screen());
         }
 
@@ -100,16 +98,16 @@ namespace Bravelio.Tests.Jobs
             Cache.Instance.ChangeXP(10);
             openLevels();
             Click("Upgrade");
-            clickOn("UpgradeButton Soldier");
+            ClickOn("UpgradeButton Soldier");
             Click("Buy");
-            clickOn("SkillUpgradeButton Artillery");
+            ClickOn("SkillUpgradeButton Artillery");
             Click("Buy");
             Click("Back");
 
             Click("Start over");
             Assert.NotNull(Line(Screen(), "Start the campaign over? Progress will be lost."));
             Click("No");
-            Assert.Contains("(medal major)", line(Screen(), "level 2 "));
+            Assert.Contains("(medal major)", LineWith(Screen(), "level 2 "));
             Click("Upgrade");
             Assert.Contains("Soldier stars 2 ", Screen());
             Assert.Contains("Artillery \"You have 20\"", Screen());
@@ -119,8 +117,8 @@ namespace Bravelio.Tests.Jobs
             Click("Yes");
             string levels = Screen();
             Assert.StartsWith("scene LevelsMenu", levels);
-            Assert.DoesNotContain("disabled", line(levels, "level 1 "));
-            Assert.Contains("(disabled)", line(levels, "level 2 "));
+            Assert.DoesNotContain("disabled", LineWith(levels, "level 1 "));
+            Assert.Contains("(disabled)", LineWith(levels, "level 2 "));
             Click("Upgrade");
             string upgrade = Screen();
             Assert.Contains("Soldier stars 1 ", upgrade);
@@ -134,7 +132,7 @@ namespace Bravelio.Tests.Jobs
             openLevels();
             Click("Upgrade");
             Assert.Contains("Soldier stars 1 ", Screen());
-            clickOn("UpgradeButton Soldier");
+            ClickOn("UpgradeButton Soldier");
             string chosen = Screen();
             foreach (string text in new[] { "Rifleman", "Level 2", "Attack: +3 | Health: +30", "5" })
             {
@@ -155,7 +153,7 @@ namespace Bravelio.Tests.Jobs
             Click("Upgrade");
             Assert.Contains("Soldier stars 2 ", Screen());
             Cache.Instance.ChangeXP(6);
-            clickOn("UpgradeButton Soldier");
+            ClickOn("UpgradeButton Soldier");
             Click("Buy");
             string top = Screen();
             Assert.Contains("Soldier stars 3 ", top);
@@ -168,11 +166,11 @@ namespace Bravelio.Tests.Jobs
             Cache.Instance.ChangeXP(4);
             openLevels();
             Click("Upgrade");
-            Assert.Contains("(disabled)", line(Screen(), "SkillUpgradeButton Rage"));
-            clickOn("SkillUpgradeButton Rage");
+            Assert.Contains("(disabled)", LineWith(Screen(), "SkillUpgradeButton Rage"));
+            ClickOn("SkillUpgradeButton Rage");
             Assert.NotNull(Line(Screen(), "Choose a unit to upgrade or a skill to buy shells for. Stars are won in battle."));
 
-            clickOn("SkillUpgradeButton Artillery");
+            ClickOn("SkillUpgradeButton Artillery");
             string chosen = Screen();
             foreach (string text in new[] { "Artillery", "3", "You have 0", "Shells rain down around | the chosen spot." })
             {
@@ -195,18 +193,18 @@ namespace Bravelio.Tests.Jobs
         public void AfterNextLevelTheUpgradeMenuPlaysTheNextLevelWithTheBoughtShells()
         {
             openLevels();
-            clickOn("level 1 ");
+            ClickOn("level 1 ");
             Click("Start");
             for (int i = 0; i < 80 && Line(Screen(), "Next level") == null; i++)
             {
-                clickOn("PurchaseButton Soldier");
+                ClickOn("PurchaseButton Soldier");
                 Do("wait 3");
             }
             Click("Next level");
             string upgrade = Screen();
             Assert.StartsWith("scene UpgradeMenu", upgrade);
             Assert.NotNull(Line(upgrade, "Back"));
-            clickOn("SkillUpgradeButton Artillery");
+            ClickOn("SkillUpgradeButton Artillery");
             Click("Buy");
 
             Click("Play");
@@ -230,7 +228,7 @@ namespace Bravelio.Tests.Jobs
             Assert.DoesNotContain("disabled", Line(armies, "Call of Duty"));
             Assert.Contains("(disabled)", Line(armies, "Jhikhad Army"));
             Click("Call of Duty");
-            Assert.Contains("(disabled)", line(Screen(), "level 2 "));
+            Assert.Contains("(disabled)", LineWith(Screen(), "level 2 "));
         }
 
         #region Helpers
@@ -248,18 +246,6 @@ namespace Bravelio.Tests.Jobs
         {
             Click("Play");
             Click("Red Alert");
-        }
-
-        private static string line(string inScreen, string inPart)
-        {
-            return inScreen.Split('\n').First(l => l.Contains(inPart));
-        }
-
-        // Clicks the thing whose screen line holds inPart (for objects that show no text of their own).
-        private void clickOn(string inPart)
-        {
-            Match at = Regex.Match(line(Screen(), inPart), @" at (-?\d+) (-?\d+)");
-            Do("click " + at.Groups[1].Value + " " + at.Groups[2].Value);
         }
 
         #endregion

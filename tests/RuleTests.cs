@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Bravelio.Entities;
 using Bravelio.Entities.Armies;
@@ -42,17 +41,11 @@ namespace Bravelio.Tests.Jobs
                 .First(u => u != null && u.Unit != null && u.IsEnemy == inEnemy && u.Unit.Unit == inUnit && u.Health > 0);
         }
 
-        private void clickOn(string inPart)
-        {
-            Match at = Regex.Match(Screen().Split('\n').First(l => l.Contains(inPart)), @" at (\d+) (\d+)");
-            Do("click " + at.Groups[1] + " " + at.Groups[2]);
-        }
-
         private void startLevel()
         {
             Click("Play");
             Click("Red Alert");
-            clickOn("LevelButton level 1 ");
+            ClickOn("LevelButton level 1 ");
             Click("Start");
         }
 
@@ -161,7 +154,7 @@ namespace Bravelio.Tests.Jobs
             Assert.Equal(new[] { -1, 0, 6 }, levels(Unit.Rocket));
             Assert.Null(info(Unit.Rocket).LevelInfo);
 
-            clickOn("UpgradeButton Rocket");
+            ClickOn("UpgradeButton Rocket");
             Assert.NotNull(Line(Screen(), "6"));
             Click("Buy");
             Assert.NotNull(Line(Screen(), "14"));

@@ -24,21 +24,22 @@ namespace Bravelio.Tests.Jobs
             Click("Play");
             Click("Red Alert");
             Click("Upgrade");
-            clickObject("SkillUpgradeButton Artillery");
+            ClickOn("SkillUpgradeButton Artillery");
             Click("Buy");
             Assert.Contains("text \"You have 20\"", Screen());
             Click("Back");
-            clickObject("LevelButton level 1 ");
+            ClickOn("LevelButton level 1 ");
             Click("Start");
             Assert.Contains("\"20\"", skill(Screen(), Skill.Artillery));
 
-            string screen = clickObject("SkillButton Artillery");
+            ClickOn("SkillButton Artillery");
+            string screen = Screen();
             Assert.Contains("(checked)", skill(screen, Skill.Artillery));
             Assert.Contains(TIP, screen);
             var target = waitForEnemy(200, 600);
-            screen = clickWorld(target.x - 100);
+            screen = clickWorld(target.X - 100);
             Assert.Contains("\"19\" at 80 80 (reloading", skill(screen, Skill.Artillery));
-            waitUntil(8, s => harmed(s, target));
+            WaitFor(s => harmed(s, target), 8, 0.5f);
 
             Do("key escape");
             Click("Yes");
@@ -51,7 +52,9 @@ namespace Bravelio.Tests.Jobs
         [Fact]
         public void UniqueUnitsJoinTheBattleAtOnce()
         {
-            string screen = clickObject("SkillButton UniqueUnit", battle(Army.COD, 1, Skill.UniqueUnit));
+            battle(Army.COD, 1, Skill.UniqueUnit);
+            ClickOn("SkillButton UniqueUnit");
+            string screen = Screen();
             Assert.DoesNotContain(TIP, screen);
             Assert.Contains("\"19\" at 80 80 (reloading", skill(screen, Skill.UniqueUnit));
             Do("wait 6");
@@ -63,17 +66,18 @@ namespace Bravelio.Tests.Jobs
         {
             battle(Army.JhikhadArmy, 2, Skill.Mines);
             var target = waitForEnemy(300, 600);
-            clickObject("SkillButton Mines");
-            string blockers = line(clickWorld(target.x - 200), "blockers: ");
-            Assert.Equal(4, count(blockers, "Mines x"));
-            string screen = waitUntil(12, s => harmed(s, target));
-            Assert.True(count(line(screen, "blockers: "), "Mines x") < 4, screen);
+            ClickOn("SkillButton Mines");
+            Assert.Equal(4, mines(clickWorld(target.X - 200)));
+            string screen = WaitFor(s => harmed(s, target), 12, 0.5f);
+            Assert.True(mines(screen) < 4, screen);
         }
 
         [Fact]
         public void BackupSoldiersJoinFromTheBaseAndTheButtonGlowsWhenReloaded()
         {
-            string screen = clickObject("SkillButton Backup", battle(Army.RedAlert, 2, Skill.Backup));
+            battle(Army.RedAlert, 2, Skill.Backup);
+            ClickOn("SkillButton Backup");
+            string screen = Screen();
             Assert.Contains("\"19\" at 80 180 (reloading", skill(screen, Skill.Backup));
             Do("wait 2");
             Assert.Equal(5, count(own(Screen()), "Soldier "));
@@ -86,9 +90,9 @@ namespace Bravelio.Tests.Jobs
         {
             battle(Army.JhikhadArmy, 1, Skill.Gas);
             var target = waitForEnemy(500, 900);
-            clickObject("SkillButton Gas");
-            clickWorld(target.x - 480);
-            string screen = waitUntil(25, s => s.Contains("effects: Cloud x") && harmed(s, target));
+            ClickOn("SkillButton Gas");
+            clickWorld(target.X - 480);
+            string screen = WaitFor(s => s.Contains("effects: Cloud x") && harmed(s, target), 25, 0.5f);
             Do("wait 12");
             Assert.DoesNotContain("Cloud x", Screen());
         }
@@ -98,9 +102,9 @@ namespace Bravelio.Tests.Jobs
         {
             battle(Army.COD, 3, Skill.DeathRay);
             var target = waitForEnemy(100, 500);
-            clickObject("SkillButton DeathRay");
-            Assert.Contains("effects: DeathRay x" + (target.x - 20), clickWorld(target.x - 20));
-            waitUntil(4, s => harmed(s, target));
+            ClickOn("SkillButton DeathRay");
+            Assert.Contains("effects: DeathRay x" + (target.X - 20), clickWorld(target.X - 20));
+            WaitFor(s => harmed(s, target), 4, 0.5f);
             Do("wait 6");
             Assert.DoesNotContain("DeathRay x", Screen());
         }
@@ -112,9 +116,10 @@ namespace Bravelio.Tests.Jobs
             Click("$20");
             Do("wait 3");
             Stopwatch clock = Stopwatch.StartNew();
-            string screen = clickObject("SkillButton Rage");
+            ClickOn("SkillButton Rage");
+            string screen = Screen();
             Assert.DoesNotContain(TIP, screen);
-            Assert.Matches(@"effects: Soldier rage 20ap x-?\d+$", line(screen, "effects: "));
+            Assert.Matches(@"effects: Soldier rage 20ap x-?\d+$", LineWith(screen, "effects: "));
             Do("wait 5");
             Assert.Contains("Soldier rage 20ap", Screen());
             // The game ends the rage by a timer of real time.
@@ -129,16 +134,16 @@ namespace Bravelio.Tests.Jobs
         {
             battle(Army.COD, 3, Skill.Blackout);
             var target = waitForEnemy(100, 500);
-            clickObject("SkillButton Blackout");
-            string screen = clickWorld(target.x);
-            string dark = Regex.Match(line(screen, "effects: "), target.unit + @" dark x-?\d+").Value;
+            ClickOn("SkillButton Blackout");
+            string screen = clickWorld(target.X);
+            string dark = Regex.Match(LineWith(screen, "effects: "), target.Kind + @" dark x-?\d+").Value;
             Assert.NotEqual("", dark);
             Do("wait 3");
             Assert.Contains(dark, Screen());
             Do("wait 6");
             Assert.DoesNotContain("dark", Screen());
             Do("wait 1");
-            Assert.DoesNotContain("hp " + dark.Split(' ')[2], line(Screen(), "enemy: "));
+            Assert.DoesNotContain("hp " + dark.Split(' ')[2], LineWith(Screen(), "enemy: "));
         }
 
         #endregion
@@ -148,7 +153,9 @@ namespace Bravelio.Tests.Jobs
         [Fact]
         public void ASkillWithNoShellsDoesNothing()
         {
-            string screen = clickObject("SkillButton Backup", battle(Army.RedAlert, 2, Skill.Artillery));
+            battle(Army.RedAlert, 2, Skill.Artillery);
+            ClickOn("SkillButton Backup");
+            string screen = Screen();
             Assert.Equal("object SkillButton Backup \"0\" at 80 180", skill(screen, Skill.Backup));
             Do("wait 2");
             Assert.Equal(0, count(own(Screen()), "Soldier "));
@@ -158,19 +165,23 @@ namespace Bravelio.Tests.Jobs
         public void ATipTheFirstTwoTimesAndAUnitOrAnotherSkillCancelsTheSelectedOne()
         {
             battle(Army.RedAlert, 3, Skill.Artillery, Skill.Mines);
-            string screen = clickObject("SkillButton Artillery");
+            ClickOn("SkillButton Artillery");
+            string screen = Screen();
             Assert.Contains(TIP, screen);
             Assert.Contains("(checked)", skill(screen, Skill.Artillery));
-            screen = clickObject("SkillButton Mines");
+            ClickOn("SkillButton Mines");
+            screen = Screen();
             Assert.DoesNotContain("(checked)", skill(screen, Skill.Artillery));
             Assert.Contains("(checked)", skill(screen, Skill.Mines));
             Click("$20");
             Assert.DoesNotContain("(checked)", Screen());
             Do("wait 3");
-            Assert.Contains(TIP, clickObject("SkillButton Artillery"));
+            ClickOn("SkillButton Artillery");
+            Assert.Contains(TIP, Screen());
             Click("$20");
             Do("wait 3");
-            screen = clickObject("SkillButton Artillery");
+            ClickOn("SkillButton Artillery");
+            screen = Screen();
             Assert.DoesNotContain(TIP, screen);
             Assert.Contains("(checked)", skill(screen, Skill.Artillery));
         }
@@ -196,18 +207,11 @@ namespace Bravelio.Tests.Jobs
             Restart();
             Click("Play");
             Click(inArmy == Army.RedAlert ? "Red Alert" : inArmy == Army.COD ? "Call of Duty" : "Jhikhad Army");
-            string screen = clickObject("LevelButton level " + inLevel + " ");
-            if (Line(screen, "Start") != null)
+            ClickOn("LevelButton level " + inLevel + " ");
+            if (Line(Screen(), "Start") != null)
             {
                 Click("Start");
             }
-            return Screen();
-        }
-
-        private string clickObject(string inText, string inScreen = null)
-        {
-            Match at = Regex.Match(line(inScreen ?? Screen(), "object " + inText), @" at (\d+) (\d+)");
-            Do("click " + at.Groups[1].Value + " " + at.Groups[2].Value);
             return Screen();
         }
 
@@ -219,19 +223,20 @@ namespace Bravelio.Tests.Jobs
             return Screen();
         }
 
-        private static string line(string inScreen, string inStart)
-        {
-            return inScreen.Split('\n').FirstOrDefault(l => l.StartsWith(inStart)) ?? "";
-        }
-
         private static string skill(string inScreen, Skill inSkill)
         {
-            return line(inScreen, "object SkillButton " + inSkill + " ").TrimEnd();
+            return LineWith(inScreen, "object SkillButton " + inSkill + " ").TrimEnd();
         }
 
         private static string own(string inScreen)
         {
-            return line(inScreen, "own: ");
+            return LineWith(inScreen, "own: ");
+        }
+
+        // The mines laid on the battlefield (the screen has no blockers line when there are none).
+        private static int mines(string inScreen)
+        {
+            return inScreen.Contains("blockers: ") ? count(LineWith(inScreen, "blockers: "), "Mines x") : 0;
         }
 
         private static int count(string inText, string inPart)
@@ -239,38 +244,24 @@ namespace Bravelio.Tests.Jobs
             return Regex.Matches(inText, Regex.Escape(inPart)).Count;
         }
 
-        // The enemies but the base, from left to right.
-        private static List<(string unit, int hp, int x)> enemies(string inScreen)
+        // The enemies but the base and the dying (below zero health), from left to right.
+        private static List<(string Kind, int Hp, int X)> enemies(string inScreen)
         {
-            return Regex.Matches(line(inScreen, "enemy: "), @"(\w+) (\d+)hp x(-?\d+)")
-                .Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value)))
-                .Where(e => e.Item1 != "Base").OrderBy(e => e.Item3).ToList();
+            return Units(inScreen, "enemy").Where(e => e.Kind != "Base" && e.Hp >= 0).OrderBy(e => e.X).ToList();
         }
 
         // The leftmost enemy, once it walks between inFrom and inTo.
-        private (string unit, int hp, int x) waitForEnemy(int inFrom, int inTo)
+        private (string Kind, int Hp, int X) waitForEnemy(int inFrom, int inTo)
         {
-            string screen = waitUntil(120, s => enemies(s).Any() && enemies(s)[0].x >= inFrom && enemies(s)[0].x <= inTo);
+            string screen = WaitFor(s => enemies(s).Any() && enemies(s)[0].X >= inFrom && enemies(s)[0].X <= inTo, 120, 0.5f);
             return enemies(screen)[0];
         }
 
         // The enemy was harmed or killed: the leftmost enemy has less health, or is one that came after it.
-        private static bool harmed(string inScreen, (string unit, int hp, int x) inTarget)
+        private static bool harmed(string inScreen, (string Kind, int Hp, int X) inTarget)
         {
             var first = enemies(inScreen).FirstOrDefault();
-            return first.unit == null || first.hp < inTarget.hp || first.x > inTarget.x + 5;
-        }
-
-        private string waitUntil(int inSeconds, System.Func<string, bool> inCondition)
-        {
-            string screen = Screen();
-            for (int i = 0; i < inSeconds * 2 && !inCondition(screen); i++)
-            {
-                Do("wait 0.5");
-                screen = Screen();
-            }
-            Assert.True(inCondition(screen), screen);
-            return screen;
+            return first.Kind == null || first.Hp < inTarget.Hp || first.X > inTarget.X + 5;
         }
 
         #endregion

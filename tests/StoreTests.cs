@@ -44,7 +44,7 @@ namespace Bravelio.Tests.Jobs
 
                 Click("Back");
                 Assert.StartsWith("scene UpgradeMenu", Screen());
-                clickObject("CommonButton add");
+                ClickOn("CommonButton add");
                 Do("key escape");
                 Assert.StartsWith("scene UpgradeMenu", Screen());
             }
@@ -74,7 +74,7 @@ namespace Bravelio.Tests.Jobs
                 Assert.Equal(50, Cache.Instance.XP);
 
                 OpenIAB.SucceedNextPurchase();
-                clickObject("StoreButton ads_off");
+                ClickOn("StoreButton ads_off");
                 Do("wait 1");
                 string store = Screen();
                 Assert.DoesNotContain("ads_off", store);
@@ -200,15 +200,15 @@ namespace Bravelio.Tests.Jobs
             Restart();
             Click("Play");
             Click(inArmyName);
-            clickObject("LevelButton level " + (inLevel + 1) + " ");
+            ClickOn("LevelButton level " + (inLevel + 1) + " ");
             Click("Start");
-            clickObject("CommonButton ff");
+            ClickOn("CommonButton ff");
             string screen;
             for (int i = 0; i < 200 && Line(screen = Screen(), "Next level") == null; i++)
             {
                 if (Line(screen, "Level complete!") == null)
                 {
-                    clickObject("PurchaseButton Mercenary");
+                    ClickOn("PurchaseButton Mercenary");
                 }
                 Do("wait 1");
             }
@@ -219,14 +219,8 @@ namespace Bravelio.Tests.Jobs
             Click("Play");
             Click("Red Alert");
             Click("Upgrade");
-            clickObject("CommonButton add");
+            ClickOn("CommonButton add");
             return Screen();
-        }
-
-        private void clickObject(string inText)
-        {
-            Match at = Regex.Match(Screen().Split('\n').First(l => l.Contains(inText)), @" at (-?[\d.]+) (-?[\d.]+)");
-            Do("click " + at.Groups[1].Value + " " + at.Groups[2].Value);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -60,13 +62,55 @@ namespace Bravelio.Tests.Jobs
             return inScreen.Split('\n').FirstOrDefault(l => l.Contains("\"" + inText + "\""));
         }
 
+        /// <summary>The first screen line that holds inPart anywhere; fails if none does.</summary>
+        protected static string LineWith(string inScreen, string inPart)
+        {
+            string line = inScreen.Split('\n').FirstOrDefault(l => l.Contains(inPart));
+            Assert.True(line != null, "no line holds \"" + inPart + "\" on the screen:\n" + inScreen);
+            return line;
+        }
+
         /// <summary>Clicks the thing on the screen that shows inText, at the X Y the screen gives for it.</summary>
         protected string Click(string inText)
         {
             string line = Line(Screen(), inText);
             Assert.True(line != null, "nothing shows \"" + inText + "\" on the screen:\n" + Screen());
-            Match at = Regex.Match(line, @" at (-?[\d.]+) (-?[\d.]+)");
+            return ClickAt(line);
+        }
+
+        /// <summary>Clicks the thing whose screen line holds inPart (for objects that show no text of their own).</summary>
+        protected string ClickOn(string inPart)
+        {
+            return ClickAt(LineWith(Screen(), inPart));
+        }
+
+        /// <summary>Clicks at the X Y a screen line gives.</summary>
+        protected string ClickAt(string inLine)
+        {
+            Match at = Regex.Match(inLine, @" at (-?[\d.]+) (-?[\d.]+)");
             return Do("click " + at.Groups[1].Value + " " + at.Groups[2].Value);
+        }
+
+        /// <summary>Waits (inStep seconds at a time, up to inSeconds) until the screen shows what inDone looks for; gives that screen.</summary>
+        protected string WaitFor(Func<string, bool> inDone, float inSeconds, float inStep = 1)
+        {
+            for (float t = 0; t <= inSeconds; t += inStep)
+            {
+                string screen = Screen();
+                if (inDone(screen))
+                {
+                    return screen;
+                }
+                Do("wait " + inStep.ToString(CultureInfo.InvariantCulture));
+            }
+            throw new Xunit.Sdk.XunitException("not seen:\n" + Screen());
+        }
+
+        /// <summary>The units of a side ("own" or "enemy") on the battle screen, from left to right.</summary>
+        protected static List<(string Kind, int Hp, int X)> Units(string inScreen, string inSide)
+        {
+            return Regex.Matches(LineWith(inScreen, inSide + ": "), @"(\w+) (-?\d+)hp x(-?\d+)")
+                .Select(m => (m.Groups[1].Value, int.Parse(m.Groups[2].Value), int.Parse(m.Groups[3].Value))).ToList();
         }
     }
 }
