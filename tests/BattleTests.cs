@@ -132,8 +132,9 @@ namespace Bravelio.Tests.Jobs
             WaitFor(s => balance(s) >= 120, 20);
             Click("$120");
             WaitFor(s => s.Contains("Tank at"), 60, 0.05f);
-            // Its target (a soldier, or the base when none is in sight) has lost the shell's 60.
-            Assert.Contains(Units(WaitFor(s => s.Contains("Explosion at"), 2, 0.05f), "enemy"), e => e.Hp == 20 || e.Hp == 940);
+            WaitFor(s => s.Contains("Explosion at"), 2, 0.05f);
+            // Its target (a soldier, or the base when none is in sight) loses the shell's 60 (a shell may miss a walking one).
+            WaitFor(s => Units(s, "enemy").Any(e => e.Hp == 20 || (e.Hp < 1000 && e.Hp > 0 && (1000 - e.Hp) % 60 == 0)), 10, 0.05f);
         }
 
         [Fact]
