@@ -68,8 +68,8 @@ namespace Bravelio.Tests.Jobs
             var target = waitForEnemy(300, 600);
             ClickOn("SkillButton Mines");
             Assert.Equal(4, mines(clickWorld(target.X - 200)));
-            string screen = WaitFor(s => harmed(s, target), 12, 0.5f);
-            Assert.True(mines(screen) < 4, screen);
+            // The blown mine goes a moment after the blast harms the enemy.
+            WaitFor(s => harmed(s, target) && mines(s) < 4, 12, 0.5f);
         }
 
         [Fact]
