@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -115,16 +114,18 @@ namespace Bravelio.Tests.Jobs
             battle(Army.RedAlert, 4, Skill.Rage);
             Click("$20");
             Do("wait 3");
-            Stopwatch clock = Stopwatch.StartNew();
             ClickOn("SkillButton Rage");
             string screen = Screen();
             Assert.DoesNotContain(TIP, screen);
             Assert.Matches(@"effects: Soldier rage 20ap x-?\d+$", LineWith(screen, "effects: "));
             Do("wait 5");
             Assert.Contains("Soldier rage 20ap", Screen());
-            // The game ends the rage by a timer of real time.
-            Thread.Sleep(System.Math.Max(0, 11000 - (int)clock.ElapsedMilliseconds));
-            Do("wait 0.5");
+            // The rage lasts its duration of game time: a pause, however long, does not end it.
+            ClickOn("CommonButton pause");
+            Thread.Sleep(6000);
+            Click("Resume");
+            Assert.Contains("Soldier rage 20ap", Screen());
+            Do("wait 6");
             Assert.DoesNotContain("rage", Screen());
             Assert.Equal(10, GameBehaviour.AliveUnits.SelectMany(l => l).Single(u => u.Unit.Unit == Unit.Soldier).Unit.LevelInfo.AttackPower);
         }

@@ -76,8 +76,8 @@ namespace Bravelio.Tests
 				{
 					if (inParams[i].Type.IsEnum)
 					{
-						object obj = Enum.Parse(inParams[i].Type, xmlAttribute.Value);
-						if (!Enum.IsDefined(inParams[i].Type, obj))
+						object obj;
+						if (!Enum.TryParse(inParams[i].Type, xmlAttribute.Value, out obj) || !Enum.IsDefined(inParams[i].Type, obj))
 						{
 							trace("<" + inNode.Name + "> " + ((text != string.Empty) ? ("with id=" + text + " ") : string.Empty) + " attribute \"" + attr + "\" with type " + inParams[i].Type + " contains wrong value \"" + xmlAttribute.Value + "\"");
 						}

@@ -10,7 +10,6 @@ using UnityEngine;
 using Bravelio.Utils;
 using Bravelio.Collections;
 using Bravelio.Debug;
-using System.Timers;
 
 namespace Bravelio.Entities.Game
 {
@@ -60,6 +59,7 @@ namespace Bravelio.Entities.Game
         private int generatedEnemies;
         private float time;
         private SkillInfo preparedSkill;
+        private float rageEndTime;
         private const float MONEY_GENERATE_TIMESTEP = 1; // sec
 
         internal Game()
@@ -155,6 +155,11 @@ namespace Bravelio.Entities.Game
                     float reloadTime = generateEnemy();
                     enemyGenerateTime = inTime + reloadTime;
                 }
+                if (rageEndTime > 0 && inTime >= rageEndTime)
+                {
+                    rageEndTime = 0;
+                    onRageEnding();
+                }
             }
         }
 
@@ -191,7 +196,7 @@ namespace Bravelio.Entities.Game
                     case Skill.Rage:
                         setRageProperties();
                         RageStartEvent(preparedSkill);
-                        delayBeforeInvoke(preparedSkill.Duration, onRageEnding);
+                        rageEndTime = time + preparedSkill.Duration;
                         break;
                     case Skill.Blackout:
                         BlackoutStartEvent(preparedSkill, inClickPosition);
@@ -411,27 +416,8 @@ namespace Bravelio.Entities.Game
             }
         }
 
-        private void delayBeforeInvoke(int inDelay, ElapsedEventHandler inDelayedHandler)
+        private void onRageEnding()
         {
-            Timer timer = new Timer(inDelay * 1000);
-            timer.Elapsed += new ElapsedEventHandler(inDelayedHandler);
-            timer.Enabled = true;
-        }
-
-        private void onDelayTimerDispose(object inSender, ElapsedEventHandler inDelayHandler)
-        {
-            Timer timer = inSender as Timer;
-            timer.Enabled = false;
-            if (timer != null)
-            {
-                timer.Elapsed -= new ElapsedEventHandler(inDelayHandler);
-            }
-            timer.Dispose();
-        }
-
-        private void onRageEnding(object inSender, ElapsedEventArgs inEventArgs)
-        {
-            onDelayTimerDispose(inSender, onRageEnding);
             resetUnitProperties();
             RageEndEvent();
         }
