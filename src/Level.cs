@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Random = System.Random;
 using Bravelio.Entities.Armies;
 using Bravelio.Entities.Drops;
@@ -360,7 +361,7 @@ namespace Bravelio.Entities.Armies
                 float _pos = 0;
                 if (_id != null)
                 {
-                    float.TryParse(_id.Value, out _pos);
+                    float.TryParse(_id.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out _pos);
                 }
 
                 if (blockers.ContainsKey(_bInfo))
@@ -383,7 +384,7 @@ namespace Bravelio.Entities.Armies
             Drop _drop = _id != null ? (Drop)(int.Parse(_id.Value)) : 0;
 
             _id = inNode.Attributes["freq"];
-            float _freq = _id != null ? float.Parse(_id.Value) : 0;
+            float _freq = _id != null ? float.Parse(_id.Value, CultureInfo.InvariantCulture) : 0;
 
             _id = inNode.Attributes["amount"];
             int _amount = _id != null ? int.Parse(_id.Value) : 0;

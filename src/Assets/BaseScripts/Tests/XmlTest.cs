@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -86,7 +87,7 @@ namespace Bravelio.Tests
 					int result;
 					bool flag = int.TryParse(xmlAttribute.Value, out result);
 					float result2;
-					bool flag2 = float.TryParse(xmlAttribute.Value, out result2);
+					bool flag2 = float.TryParse(xmlAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
 					bool result3;
 					bool flag3 = bool.TryParse(xmlAttribute.Value, out result3);
 					if ((!flag2 && inParams[i].Type == typeof(float)) || (!flag && inParams[i].Type == typeof(int)) || (!flag3 && inParams[i].Type == typeof(bool)))

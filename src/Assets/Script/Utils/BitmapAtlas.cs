@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -55,7 +56,7 @@ namespace Bravelio.Utils
 
 		private static float parse(XmlNode inNode, string inAttribute)
 		{
-			return float.Parse(inNode.Attributes[inAttribute].Value);
+			return float.Parse(inNode.Attributes[inAttribute].Value, CultureInfo.InvariantCulture);
 		}
 
 		#endregion

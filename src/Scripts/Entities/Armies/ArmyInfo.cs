@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using Bravelio.Enums;
 using Bravelio.Entities.Skills;
@@ -182,7 +183,7 @@ namespace Bravelio.Entities.Armies
 			{
 				return new Vector3(int.Parse(attrX.Value),
 				                   int.Parse(attrY.Value),
-				                   float.Parse(attrL.Value));
+				                   float.Parse(attrL.Value, CultureInfo.InvariantCulture));
 			}
 			
 			return default(Vector3);

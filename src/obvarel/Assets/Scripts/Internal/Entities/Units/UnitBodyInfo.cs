@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -118,8 +119,8 @@ namespace Bravelio.Entities.Units
 
 			if( x != null && y != null )
 			{
-				muzzle_point =	new Vector2( float.Parse( x.Value ),
-											 float.Parse( y.Value ));
+				muzzle_point =	new Vector2( float.Parse( x.Value, CultureInfo.InvariantCulture ),
+											 float.Parse( y.Value, CultureInfo.InvariantCulture ));
 			}
 		}
 

@@ -1,5 +1,6 @@
 using System.Xml;
 using System;
+using System.Globalization;
 
 namespace Bravelio.Entities.Units
 {
@@ -45,19 +46,19 @@ namespace Bravelio.Entities.Units
 			attribute = inNode.Attributes["ct"];
 			if( attribute != null )
 			{
-				orig_create_time = create_time = float.Parse( attribute.Value );
+				orig_create_time = create_time = float.Parse( attribute.Value, CultureInfo.InvariantCulture );
 			}
 
 			attribute = inNode.Attributes["at"];
 			if( attribute != null )
 			{
-				orig_aiming_time = aiming_time = float.Parse( attribute.Value );
+				orig_aiming_time = aiming_time = float.Parse( attribute.Value, CultureInfo.InvariantCulture );
 			}
 
 			attribute = inNode.Attributes["rt"];
 			if( attribute != null )
 			{
-				orig_reload_time = reload_time = float.Parse( attribute.Value );
+				orig_reload_time = reload_time = float.Parse( attribute.Value, CultureInfo.InvariantCulture );
 			}
 
 			attribute = inNode.Attributes["up"];

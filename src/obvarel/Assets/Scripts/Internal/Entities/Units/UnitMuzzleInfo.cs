@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -71,7 +72,7 @@ namespace Bravelio.Entities.Units
 			XmlAttribute attribute = inNode.Attributes["x"];
 			if( attribute != null )
 			{
-				transform = new Vector2( float.Parse( attribute.Value ), float.Parse( inNode.Attributes["y"].Value ) );
+				transform = new Vector2( float.Parse( attribute.Value, CultureInfo.InvariantCulture ), float.Parse( inNode.Attributes["y"].Value, CultureInfo.InvariantCulture ) );
 			}
 		}
 
