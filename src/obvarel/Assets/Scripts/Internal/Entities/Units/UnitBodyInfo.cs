@@ -46,12 +46,12 @@ namespace Bravelio.Entities.Units
 		public override bool Equals(object obj)
 		{
 			UnitBodyInfo info = obj as UnitBodyInfo;
-			return src == info.src;
+			return info != null && src == info.src;
 		}
 
 		public override int GetHashCode()
 		{
-			return src.GetHashCode();
+			return src != null ? src.GetHashCode() : 0;
 		}
 		
 		#endregion

@@ -118,13 +118,13 @@ namespace Bravelio.Entities.Units
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return upgrade_level.GetHashCode();
 		}
 
 		public override bool Equals(object obj)
 		{
 			UnitLevelInfo info = obj as UnitLevelInfo;
-			return info.upgrade_level == upgrade_level
+			return info != null && info.upgrade_level == upgrade_level
 				&& info.orig_velocity == orig_velocity
 				&& info.orig_create_time == orig_create_time
 				&& info.orig_aiming_time == orig_aiming_time
@@ -193,7 +193,7 @@ namespace Bravelio.Entities.Units
 		public int DamageArea				{ get{ return damage_area; } }
 		public int UpgradePrice				{ get{ return upgrade_price; } }
 		public float ReloadTime 			{ get{ return reload_time; } }
-		public bool OneShot 				{ get{ return one_shot; } set{ one_shot = true; } }
+		public bool OneShot 				{ get{ return one_shot; } set{ one_shot = value; } }
 		public int VisibilityDistance 		{ get{ return visibilityDistance; } set{ visibilityDistance = value; } }
    	}
 }

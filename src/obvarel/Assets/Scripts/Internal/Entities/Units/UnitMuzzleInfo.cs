@@ -34,12 +34,12 @@ namespace Bravelio.Entities.Units
 		public override bool Equals(object obj)
 		{
 			UnitMuzzleInfo info = obj as UnitMuzzleInfo;
-			return src == info.src;
+			return info != null && src == info.src;
 		}
 
 		public override int GetHashCode()
 		{
-			return src.GetHashCode();
+			return src != null ? src.GetHashCode() : 0;
 		}
 		
 		#endregion
