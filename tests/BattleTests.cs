@@ -38,6 +38,15 @@ namespace Bravelio.Tests.Jobs
         }
 
         [Fact]
+        public void ALevelThatNamesASkillTwiceShowsOneButtonForIt()
+        {
+            RestartOnData(xml => new Regex("name=\"FirstBlood\".*?<s id=\"1\"/>").Replace(xml, "$0<s id=\"1\"/>", 1));
+            play("Red Alert", 1, false);
+            Assert.DoesNotContain("Exception", Click("Start"));
+            Assert.Single(Regex.Matches(Screen(), "SkillButton "));
+        }
+
+        [Fact]
         public void MoneyGrowsByTheLevelsMoneyEverySecond()
         {
             int before = balance(play("Red Alert", 1));

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Bravelio.Player;
+using UnityEngine;
 using Xunit;
 
 // The engine stand-in, like Unity, is one per process: tests run one at a time.
@@ -21,6 +22,7 @@ namespace Bravelio.Tests.Jobs
         protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "bravelio-test-" + Guid.NewGuid().ToString("N") + ".prefs");
         protected Session session;
         protected string startOutput;
+        private string shippedData;
 
         protected PlayerTest()
         {
@@ -30,6 +32,11 @@ namespace Bravelio.Tests.Jobs
         public void Dispose()
         {
             File.Delete(prefsPath);
+            if (shippedData != null)
+            {
+                Directory.Delete(Host.ResourcesPath, true);
+                Host.ResourcesPath = shippedData;
+            }
         }
 
         /// <summary>Types one command; gives back what the player printed.</summary>
@@ -47,6 +54,23 @@ namespace Bravelio.Tests.Jobs
         protected void Restart()
         {
             Do("quit");
+            start();
+        }
+
+        /// <summary>Quits the game and starts it again on a copy of the shipped data whose game XML inEdit changed.</summary>
+        protected void RestartOnData(Func<string, string> inEdit)
+        {
+            Do("quit");
+            shippedData = Host.ResourcesPath;
+            Host.ResourcesPath = Path.Combine(Path.GetTempPath(), "bravelio-data-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(shippedData, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(Host.ResourcesPath, Path.GetRelativePath(shippedData, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string game = Path.Combine(Host.ResourcesPath, "data", "game.xml");
+            File.WriteAllText(game, inEdit(File.ReadAllText(game)));
             start();
         }
 

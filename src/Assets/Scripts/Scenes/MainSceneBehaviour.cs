@@ -43,9 +43,10 @@ public class MainSceneBehaviour : MonoBehaviour
 		StartCoroutine(handleTime());
 	}
 	
-	private void OnApplicationPaused()
+	private void OnApplicationPause(bool inPause)
 	{
-		GameController.Instance.Pause(true);
+		if (inPause)
+			GameController.Instance.Pause(true);
 	}
 	
 	private void OnDestroy()

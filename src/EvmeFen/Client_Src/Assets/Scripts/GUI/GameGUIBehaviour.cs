@@ -286,6 +286,7 @@ public class GameGUIBehaviour : MonoBehaviour
                 skillButtons[j++] = gameObject;
             }
         }
+        Array.Resize(ref skillButtons, j);
     }
 
     private IEnumerator showLevelCompletePopup(float inLevelTime, int inLevelXP, Rank inNewRank, Level inLevel, LevelStatistics inLevelStatistics, bool inLastLevel)
