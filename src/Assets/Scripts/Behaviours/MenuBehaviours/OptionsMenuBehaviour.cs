@@ -31,7 +31,7 @@ public class OptionsMenuBehaviour : MenuBehaviour
     {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            this.openMenu("MainMenu");
+            this.onBackClicked(null);
         }
     }
 
@@ -80,7 +80,7 @@ public class OptionsMenuBehaviour : MenuBehaviour
         float sceneHeight = Screen.height;
         float scale = sceneHeight / SCREEN_HEIGHT;
         float hMargin = sceneWidth * this.menuButtons.LeftPadding;
-        float vMargin = sceneHeight * this.menuButtons.RightPadding;
+        float vMargin = sceneWidth * this.menuButtons.RightPadding;
         float headerOffsetY = (int)((50 + this.header.renderer.bounds.size.y) * scale);
         float btnsOffsetY = (int)(sceneHeight * (1 - this.menuButtons.TopPadding) * scale);
         float buttonWidth = (Screen.width - hMargin - vMargin) / 3;

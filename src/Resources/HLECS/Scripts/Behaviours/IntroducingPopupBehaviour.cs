@@ -61,11 +61,13 @@ internal class IntroducingPopupBehaviour : PopupBehaviour
 		if (!isUnitsEmpty)
 		{
 			unitBoxes = getPopupBoxes (inUnits);
+			isUnitsEmpty = unitBoxes.Length == 0;
 		}
 		
 		if (!isBlockersEmpty)
 		{
 			blockerBoxes = getPopupBoxes (inBlockers);
+			isBlockersEmpty = blockerBoxes.Length == 0;
 		}
 		
 		Initialize (inButtons, 1);
@@ -159,14 +161,14 @@ internal class IntroducingPopupBehaviour : PopupBehaviour
 			
 			if (!isUnitsEmpty)
 			{
-				GUI.Label (new Rect ((Screen.width - GROUPS_WIDTH) / 2, (!isBlockersEmpty ? 0.16f : 0.3f) * Screen.height, SCREEN_HEIGHT, GROUP_LABEL_HEIGHT),
+				GUI.Label (new Rect ((Screen.width - GROUPS_WIDTH) / 2, (!isBlockersEmpty ? 0.16f : 0.3f) * Screen.height, GROUPS_WIDTH, GROUP_LABEL_HEIGHT),
 						   new GUIContent (Localizer.Localize("NewUnits")),
 			               skin.label);
 			}
 			
 			if (!isBlockersEmpty)
 			{
-				GUI.Label (new Rect ((Screen.width - GROUPS_WIDTH) / 2, (!isUnitsEmpty ? 0.51f : 0.3f) * Screen.height, SCREEN_HEIGHT, GROUP_LABEL_HEIGHT),
+				GUI.Label (new Rect ((Screen.width - GROUPS_WIDTH) / 2, (!isUnitsEmpty ? 0.51f : 0.3f) * Screen.height, GROUPS_WIDTH, GROUP_LABEL_HEIGHT),
 						   new GUIContent (Localizer.Localize("NewBlockers")),
 			               skin.label);
 			}
