@@ -80,11 +80,11 @@ namespace Bravelio.Utils
 			List<int[]> edges = getExtranalEdges(inMesh);
 
 			{
-				int left = -1;
-				int right = -1;
+				int left = 0;
+				int right = 0;
 				
-				Vector3 l = vertices[0];
-				Vector3 r = vertices[0];
+				Vector3 l = inMesh.vertices[0];
+				Vector3 r = inMesh.vertices[0];
 				
 				for(int i = 0; i < verticesLength; i++)
 				{
