@@ -39,7 +39,7 @@ namespace Bravelio.Types.Units
 		public override Vector3 GetInitialPosition(Ray inRay, float inWidth, float inColliderCenterPosition)
 		{
 			bool flag = true;
-			float num = 0f;
+			float num = float.MaxValue;
 			for (float num2 = 0f; num2 < 3f; num2 += 1f)
 			{
 				Ray ray = new Ray(inRay.origin + new Vector3(inWidth * (num2 / 2f - 0.5f), 0f, 0f), Vector3.down);
