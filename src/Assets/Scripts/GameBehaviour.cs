@@ -690,8 +690,10 @@ public class GameBehaviour : MonoBehaviour
     {
 		if (inUnit1.transform.position.x < inUnit2.transform.position.x)
 			return -1;
-		else
+		else if (inUnit1.transform.position.x > inUnit2.transform.position.x)
 			return 1;
+		else
+			return 0;
 	}
 	
 	private void onUnitDied(UnitInfo inUnit, Vector3 inPosition)
