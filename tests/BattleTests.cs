@@ -345,6 +345,23 @@ namespace Bravelio.Tests.Jobs
         }
 
         [Fact]
+        public void AUnitKilledWhileAimingFallsFromItsDeathsFirstFrame()
+        {
+            play("Red Alert", 1);
+            GameController.Instance.CreateUnit(Unit.Soldier, false, new UnityEngine.Vector3(200, 0, 50));
+            GameController.Instance.CreateUnit(Unit.Soldier, true, new UnityEngine.Vector3(400, 0, 50));
+            Do("wait 0.1");
+            UnitBehaviour soldier = UnityEngine.Object.FindObjectsOfType(typeof(UnitBehaviour)).Cast<UnitBehaviour>().Single(u => !u.IsEnemy && u.Unit.Unit == Unit.Soldier);
+            UnitBodyBehaviour body = soldier.GetComponentInChildren<UnitBodyBehaviour>();
+            Func<int> frame = () => (int)Math.Round((body.GetComponent<SpriteBehaviour>().TextureOffset.x - body.Frame.x) / body.Frame.width);
+            WaitFor(s => frame() == 4, 3, 0.05f); // aims (frames 4 and 5 shoot, 6 and 7 fall)
+            Do("wait 0.25");
+            soldier.Harm(1000);
+            Do("wait 0.05");
+            Assert.Equal(6, frame());
+        }
+
+        [Fact]
         public void AMineBlowsUpUnderAnEnemy()
         {
             open(Army.RedAlert, 3);

@@ -190,6 +190,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Prepare)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Prepare;
 		}
 	}
@@ -200,6 +201,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Attack)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Attack;
 		}
 	}
@@ -210,6 +212,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Death)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Death;
 		}
 	}
