@@ -127,6 +127,7 @@ public class SpriteBehaviour : MonoBehaviour
 		float v1 = 1f - textureOffset.y;
 		float v0 = v1 - uvHeight;
 
+		Destroy(meshFilter.mesh);
 		meshFilter.mesh = new Mesh
 		{
 			vertices = new Vector3[] { new Vector3(left, bottom), new Vector3(left, bottom + height), new Vector3(left + width, bottom + height), new Vector3(left + width, bottom) },
