@@ -171,6 +171,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	public void RestoreColor ()
 	{
 		color = Color.white;
+		Destroy (sprite.renderer.material);
 		sprite.renderer.sharedMaterial = sprite.Material;
 	}
 	/// <summary>

@@ -59,6 +59,7 @@ public class UnitMuzzleBehaviour : MonoBehaviour
 	///</summary>
 	public void RestoreColor ()
 	{
+		Destroy (renderer.material);
 		renderer.sharedMaterial = sprite.Material;
 	}
 
