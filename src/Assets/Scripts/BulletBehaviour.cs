@@ -245,7 +245,7 @@ public class BulletBehaviour : MonoBehaviour
                 if (bulletInfo.Bullet == Bullet.RPG || bulletInfo.Bullet == Bullet.Rocket)
                 {
                     origin = transform.position;
-                    directionVector = transform.rotation * Vector3.forward;
+                    directionVector = transform.rotation * Vector3.right * direction;
                 }
                 RaycastHit h;
 
