@@ -30,7 +30,7 @@ public class FrontBehaviour : MonoBehaviour {
 
     public void Initialize(string inFrontSrc, Rect inSurfaceFrame) {
         GameObject front = Instantiate(Resources.Load(inFrontSrc, typeof(GameObject))) as GameObject;
-        Mesh frontMesh = Instantiate(front.GetComponent<MeshFilter>().mesh) as Mesh;
+        Mesh frontMesh = Instantiate(front.GetComponent<MeshFilter>().sharedMesh) as Mesh;
         meshFilter.mesh = frontMesh;
         attachGrass(frontMesh, inSurfaceFrame);
         var col = collider as MeshCollider;
