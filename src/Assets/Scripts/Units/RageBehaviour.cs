@@ -49,7 +49,7 @@ class RageBehaviour : MonoBehaviour
 		}
 		else
 		{
-			Destroy(muzzleGlow);
+			Destroy(muzzleGlow.gameObject);
 		}
 	}
 
