@@ -242,7 +242,7 @@ public class UnitBehaviour : MonoBehaviour
 
                 if (healthBehaviour != null)
                 {
-                    healthBehaviour.Progress = healthProgress;
+                    healthBehaviour.Progress = (float)value / (float)unit.LevelInfo.Health;
                 }
             }
 
