@@ -308,7 +308,7 @@ public class UnitBehaviour : MonoBehaviour
 
                 Sounds.Play(Sounds.Sound.Explode);
 
-                DestroyImmediate(gameObject);
+                Destroy(gameObject);
             }
             else
             {
