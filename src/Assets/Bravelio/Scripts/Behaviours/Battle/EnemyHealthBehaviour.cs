@@ -36,6 +36,7 @@ class EnemyHealthBehaviour : SpriteBehaviour {
             Initialize(new Rect(frame.x, frame.y, period * (Mathf.Round(frame.width * progress / period)), frame.height), 1.0f, 1.0f);
             
             timestamp = Time.time;
+            meshRenderer.material.color = Color.white;
             meshRenderer.enabled = true;
     	}
     }
