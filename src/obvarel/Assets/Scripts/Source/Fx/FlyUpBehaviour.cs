@@ -55,7 +55,7 @@ class FlyUpBehaviour : MonoBehaviour
 			Vector3 move = new Vector3( 0, y_queff * ( elapsedTime * elapsedTime ) );
 			
 			Color labelColor = Color.yellow;
-			labelColor.a = 1 - ( a_queff * elapsedTime );
+			labelColor.a = 1 - ( elapsedTime / duration );
 	        labelField.material.color = labelColor;
 
 	        labelField.transform.position = Camera.mainCamera.WorldToViewportPoint( transform.position + move );
