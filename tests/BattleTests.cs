@@ -362,6 +362,20 @@ namespace Bravelio.Tests.Jobs
         }
 
         [Fact]
+        public void AWalkingUnitsNextFramesLeaveNoMeshBehind()
+        {
+            play("Red Alert", 1);
+            GameController.Instance.CreateUnit(Unit.Soldier, false, new UnityEngine.Vector3(200, 0, 50));
+            Do("wait 0.1");
+            UnityEngine.MeshFilter body = UnityEngine.Object.FindObjectsOfType(typeof(UnitBehaviour)).Cast<UnitBehaviour>()
+                .Single(u => u.Unit.Unit == Unit.Soldier).GetComponentInChildren<UnitBodyBehaviour>().GetComponent<UnityEngine.MeshFilter>();
+            UnityEngine.Mesh first = body.sharedMesh;
+            Do("wait 1");
+            Assert.NotSame(first, body.sharedMesh);
+            Assert.True(first == null, "the first frame's mesh is not destroyed");
+        }
+
+        [Fact]
         public void AMineBlowsUpUnderAnEnemy()
         {
             open(Army.RedAlert, 3);
