@@ -146,6 +146,22 @@ namespace Bravelio.Tests.Jobs
             Assert.DoesNotContain("hp " + dark.Split(' ')[2], LineWith(Screen(), "enemy: "));
         }
 
+        [Fact]
+        public void ABlackoutsEndLeavesNoTintedCopyOfTheUnitsMaterials()
+        {
+            battle(Army.COD, 3, Skill.Blackout);
+            var target = waitForEnemy(100, 500);
+            ClickOn("SkillButton Blackout");
+            clickWorld(target.X);
+            Do("wait 0.1");
+            List<UnityEngine.Material> tinted = UnityEngine.Object.FindObjectsOfType(typeof(UnitMuzzleBehaviour)).Cast<UnitMuzzleBehaviour>()
+                .Where(m => m.renderer.sharedMaterial != m.GetComponent<SpriteBehaviour>().Material)
+                .SelectMany(m => new[] { m.renderer, m.transform.parent.GetComponentInChildren<UnitBodyBehaviour>().renderer }).Select(r => r.sharedMaterial).ToList();
+            Assert.NotEmpty(tinted);
+            Do("wait 9");
+            Assert.All(tinted, m => Assert.True(m == null, "a tinted copy is not destroyed"));
+        }
+
         #endregion
 
         #region Common rules
