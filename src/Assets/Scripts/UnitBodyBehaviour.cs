@@ -171,6 +171,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	public void RestoreColor ()
 	{
 		color = Color.white;
+		Destroy (sprite.renderer.material);
 		sprite.renderer.sharedMaterial = sprite.Material;
 	}
 	/// <summary>
@@ -190,6 +191,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Prepare)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Prepare;
 		}
 	}
@@ -200,6 +202,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Attack)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Attack;
 		}
 	}
@@ -210,6 +213,7 @@ public class UnitBodyBehaviour : MonoBehaviour
 	{
 		if (!body_animation.Equals (body.Death)) {
 			isSoundPlaying = false;
+			animationTimeCounter = 0;
 			body_animation = body.Death;
 		}
 	}

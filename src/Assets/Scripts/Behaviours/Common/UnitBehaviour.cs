@@ -242,7 +242,7 @@ public class UnitBehaviour : MonoBehaviour
 
                 if (healthBehaviour != null)
                 {
-                    healthBehaviour.Progress = healthProgress;
+                    healthBehaviour.Progress = (float)value / (float)unit.LevelInfo.Health;
                 }
             }
 
@@ -308,7 +308,7 @@ public class UnitBehaviour : MonoBehaviour
 
                 Sounds.Play(Sounds.Sound.Explode);
 
-                DestroyImmediate(gameObject);
+                Destroy(gameObject);
             }
             else
             {
