@@ -347,14 +347,14 @@ public class GameBehaviour : MonoBehaviour
 	{
 		Camera.mainCamera.transform.position = new Vector3(0, 0, CAM_Z);
 		cameraScript = Camera.mainCamera.gameObject.GetComponent<Ortho2dCamera>();
-		cameraScript.InitializeSize(1280, 800);
+		cameraScript.InitializeSize(MainSceneBehaviour.STAGE_WIDTH, MainSceneBehaviour.STAGE_HEIGHT);
 
 		startViewHeightMargin = 400 - Camera.mainCamera.orthographicSize;
 		cameraScript.SetSize(Screen.height / 2f);
 
 		scroll(0);
 
-		CAM_RIGHT_EDGE = frontRenderer.bounds.size.x - 1280;
+		CAM_RIGHT_EDGE = frontRenderer.bounds.size.x - MainSceneBehaviour.STAGE_WIDTH;
 	}
 
 	private void setupEdgeTriggers()

@@ -47,7 +47,7 @@ public class FrontBehaviour : MonoBehaviour {
         foreach(var pair in inElements) {
             var frame = atlas.GetFrame(pair.Key);
             var frontBounds = renderer.bounds;
-            int amount = (int)((pair.Value * frontBounds.size.x) / 1280.0f);
+            int amount = (int)((pair.Value * frontBounds.size.x) / MainSceneBehaviour.STAGE_WIDTH);
             for (int i = 0; i < amount; i++) {
                 float position = getPosition(frontBounds, frame.width);
                 float scale = UnityEngine.Random.Range(MIN_ELEMENT_SCALE, MAX_ELEMENT_SCALE);

@@ -35,7 +35,7 @@ class FooterBehaviour : MonoBehaviour {
 		BitmapAtlas atlas = BitmapAtlases.Instance.Get("images/main");
 		backFrame = atlas.GetFrame("images/mainscene/footer");
 
-        backFrameScale = 1280f / backFrame.width;
+        backFrameScale = MainSceneBehaviour.STAGE_WIDTH / backFrame.width;
 		backScript.Initialize(backFrame, backFrameScale, 1f);
 
 		atlas = BitmapAtlases.Instance.Get("images/main");
