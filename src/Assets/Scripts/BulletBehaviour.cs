@@ -249,9 +249,7 @@ public class BulletBehaviour : MonoBehaviour
                 }
                 RaycastHit h;
 
-                var b = inUnit.collider.Raycast(new Ray(origin, directionVector), out h, bulletInfo.AttackDistance);
-
-                if (b)
+                if (inUnit.collider.Raycast(new Ray(origin, directionVector), out h, bulletInfo.AttackDistance))
                 {
                     inResultPoint = h.point;
                 }

@@ -76,7 +76,7 @@ internal class CloudBehaviour : BulletResultBehaviour {
     //		PRIVATE METHODS
     //==============================================================================
     private IEnumerator destroyAfter(float inEmitTime) {
-        ParticleEmitter emitter = cloud.GetComponent<ParticleEmitter>() as ParticleEmitter;
+        ParticleEmitter emitter = cloud.GetComponent<ParticleEmitter>();
         yield return new WaitForSeconds(inEmitTime - emitter.minEnergy);
         if (emitter != null) {
             emitter.emit = false;
@@ -96,7 +96,7 @@ internal class CloudBehaviour : BulletResultBehaviour {
         waveRenderer.material.SetTextureScale("_MainTex", new Vector2(scale.x * size.x / atlas.TotalWidth, scale.y * size.y / atlas.TotalHeight));
         waveRenderer.material.SetTextureOffset("_MainTex", new Vector2(skullTexture.x, 1 - skullTexture.y - scale.y * size.y / atlas.TotalHeight));
         waveRenderer.material.SetColor("_Color", new Color(1, 1, 1, 0));
-        MeshFilter filter = cloudWavePlane.GetComponent<MeshFilter>() as MeshFilter;
+        MeshFilter filter = cloudWavePlane.GetComponent<MeshFilter>();
         waveMesh = filter.mesh;
         vertDirections = new Vector3[waveMesh.vertexCount];
         cloudWavePlane.transform.Rotate(new Vector3(30, 0, 0));

@@ -67,15 +67,13 @@ class FooterBehaviour : MonoBehaviour {
         if (mainCamera.orthographicSize == prevOrtoSize || backScript == null || healthScript == null) { return; }
 
         float scale = backScale;
-        Vector3 pos;
         
         backScript.Initialize(backFrame, scale * backFrameScale, scale);
         healthScript.Initialize(progressHealthFrame, scale, scale);
         healthScript.transform.localPosition = new Vector3(HEALTH_X * scale, HEALTH_Y * scale, -0.1f);
 
         prevOrtoSize = mainCamera.orthographicSize;
-        pos = mainCamera.ViewportToWorldPoint(new Vector3(0.5f, backFrame.height * scale / (mainCamera.orthographicSize * 4), mainCamera.near + 51f));
-        transform.position = pos;
+        transform.position = mainCamera.ViewportToWorldPoint(new Vector3(0.5f, backFrame.height * scale / (mainCamera.orthographicSize * 4), mainCamera.near + 51f));
 	}
 	
     private void OnDestroy() {

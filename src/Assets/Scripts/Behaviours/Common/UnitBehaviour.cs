@@ -760,9 +760,7 @@ public class UnitBehaviour : MonoBehaviour
         float angle;
         if (unit.Unit == Bravelio.Enums.Unit.Rocket)
         {
-            float oldAngle = currentAngle;
-
-            angle = oldAngle + unitType.AngleStep;
+            angle = currentAngle + unitType.AngleStep;
 
             if (angle < unit.Muzzle.MinAngle)
             {
