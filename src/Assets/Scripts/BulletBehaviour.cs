@@ -55,8 +55,8 @@ public class BulletBehaviour : MonoBehaviour
     {
 		if (gameObject != null && bulletInfo.Bullet == Bullet.FireStream)
 		{
-			var fireStreamDefender = gameObject.GetComponentInChildren<FireStreamBehaviour>();
-			fireStreamDefender.StopEmit();
+			var fireStreamScript = gameObject.GetComponentInChildren<FireStreamBehaviour>();
+			fireStreamScript.StopEmit();
 		}
     }
 
@@ -79,7 +79,7 @@ public class BulletBehaviour : MonoBehaviour
 
         var sprites = BitmapAtlases.Instance.Get("images/units");
         var frame = sprites.GetFrame(inInfo.Src);
-        var r = frame.width;
+        var bulletLength = frame.width;
 
         sprite = GetComponent<SpriteBehaviour>();
 
@@ -93,7 +93,7 @@ public class BulletBehaviour : MonoBehaviour
             sprite.enabled = false;
 
             var fireStream = Instantiate(fireStreamPrefab) as GameObject;
-            r = bulletInfo.AttackDistance;
+            bulletLength = bulletInfo.AttackDistance;
             fireStream.transform.parent = transform;
             fireStream.transform.localPosition = Vector3.zero;
             fireStream.transform.localEulerAngles = Vector3.zero;
@@ -105,9 +105,9 @@ public class BulletBehaviour : MonoBehaviour
         trail.time = bulletInfo.TrailLength / rigidbody.velocity.magnitude;
 
         var collider = (BoxCollider)this.collider;
-        collider.size = new Vector3(r * bt.LengthScale, bulletInfo.TrailWidth,
+        collider.size = new Vector3(bulletLength * bt.LengthScale, bulletInfo.TrailWidth,
 			bulletInfo.Bullet != Bullet.FireStream ? bulletInfo.TrailWidth : FIRESTREAM_DEPTH);
-        collider.center = new Vector3(direction * r / 2, 0);
+        collider.center = new Vector3(direction * bulletLength / 2, 0);
 
         collider_center = collider.center.x * direction;
 
@@ -147,35 +147,35 @@ public class BulletBehaviour : MonoBehaviour
         {
             return;
         }
-        var o = inCollider.gameObject;
+        var hitObject = inCollider.gameObject;
 
-        if (o.tag == "Internal")
+        if (hitObject.tag == "Internal")
         {
-            o = o.transform.parent.gameObject;
+            hitObject = hitObject.transform.parent.gameObject;
         }
 
-        var u = o.GetComponent<UnitBehaviour>();
+        var hitUnit = hitObject.GetComponent<UnitBehaviour>();
 
-        var t = bulletInfo.IsEnemy ? "Friend" : "Enemy";
+        var targetTag = bulletInfo.IsEnemy ? "Friend" : "Enemy";
 
-        var p = transform.position + rigidbody.velocity.normalized * collider_center;
+        var hitPoint = transform.position + rigidbody.velocity.normalized * collider_center;
 
-        if (o.name == "Front" || o.tag == t)
+        if (hitObject.name == "Front" || hitObject.tag == targetTag)
         {
-            if (u == null || u.Visibility)
+            if (hitUnit == null || hitUnit.Visibility)
             {
                 if (bt.IsExplodeAfterHit && explosionPrefab != null)
                 {
-					handleBulletHitResult<ExplosionBehaviour>(o, explosionPrefab, p, Sounds.Sound.Explode);
+					handleBulletHitResult<ExplosionBehaviour>(hitObject, explosionPrefab, hitPoint, Sounds.Sound.Explode);
 
                     var blockers = GameObject.FindGameObjectsWithTag("Blocker");
 
                     foreach (var blocker in blockers)
                     {
-                        if (Mathf.Abs((p - blocker.transform.position).x) <= bulletInfo.DamageArea)
+                        if (Mathf.Abs((hitPoint - blocker.transform.position).x) <= bulletInfo.DamageArea)
                         {
-                            var b = blocker.GetComponent<BlockerBehaviour>();
-                            if (bulletInfo.Bullet != Bullet.Mine || b == null || b.Blocker != Blocker.Mines)
+                            var blockerScript = blocker.GetComponent<BlockerBehaviour>();
+                            if (bulletInfo.Bullet != Bullet.Mine || blockerScript == null || blockerScript.Blocker != Blocker.Mines)
                             {
                                 Destroy(blocker);
                             }
@@ -185,10 +185,10 @@ public class BulletBehaviour : MonoBehaviour
                 }
                 else if (bt.IsCloudAfterHit && cloudPrefab != null)
                 {
-                    handleBulletHitResult<CloudBehaviour>(o, cloudPrefab, p, Sounds.Sound.Gas);
+                    handleBulletHitResult<CloudBehaviour>(hitObject, cloudPrefab, hitPoint, Sounds.Sound.Gas);
                 }
                 
-				var damage = u != null && bt.IsHarming(u.Unit.Unit) ? u.Harm(bulletInfo.AttackPower) : bulletInfo.AttackPower;
+				var damage = hitUnit != null && bt.IsHarming(hitUnit.Unit.Unit) ? hitUnit.Harm(bulletInfo.AttackPower) : bulletInfo.AttackPower;
 
                 if (damage > 0)
                 {
@@ -198,11 +198,11 @@ public class BulletBehaviour : MonoBehaviour
                     {
                         foreach (var _unit in units[i])
                         {
-                            var _diff = p - _unit.transform.position;
+                            var _diff = hitPoint - _unit.transform.position;
 
                             if (Mathf.Abs(_diff.x) <= bulletInfo.DamageArea)
                             {
-								if (_unit != u && bt.IsHarming(_unit.Unit.Unit))
+								if (_unit != hitUnit && bt.IsHarming(_unit.Unit.Unit))
                                 {
                                     damage = _unit.Harm(damage);
 
@@ -231,34 +231,34 @@ public class BulletBehaviour : MonoBehaviour
         }
     }
 
-    private void handleBulletHitResult<ResultBehaviourClass>(GameObject inUnit, GameObject inResultPrefab, Vector3 inResultPoint, Sounds.Sound inSound)
+    private void handleBulletHitResult<ResultBehaviourClass>(GameObject inHitObject, GameObject inResultPrefab, Vector3 inResultPoint, Sounds.Sound inSound)
         where ResultBehaviourClass : BulletResultBehaviour
     {
-        var o = Instantiate(inResultPrefab) as GameObject;
-        var s = o.GetComponent<ResultBehaviourClass>();
-        s.SetProperties(bulletInfo.DamageArea, bulletInfo.AttackPower);
+        var result = Instantiate(inResultPrefab) as GameObject;
+        var resultScript = result.GetComponent<ResultBehaviourClass>();
+        resultScript.SetProperties(bulletInfo.DamageArea, bulletInfo.AttackPower);
 
         if (bt.IsExplodeAfterHit || bt.IsCloudAfterHit)
         {
-            if (directionVector != Vector3.zero && inUnit.collider != null)
+            if (directionVector != Vector3.zero && inHitObject.collider != null)
             {
                 if (bulletInfo.Bullet == Bullet.RPG || bulletInfo.Bullet == Bullet.Rocket)
                 {
                     origin = transform.position;
                     directionVector = transform.rotation * Vector3.right * direction;
                 }
-                RaycastHit h;
+                RaycastHit hit;
 
-                if (inUnit.collider.Raycast(new Ray(origin, directionVector), out h, bulletInfo.AttackDistance))
+                if (inHitObject.collider.Raycast(new Ray(origin, directionVector), out hit, bulletInfo.AttackDistance))
                 {
-                    inResultPoint = h.point;
+                    inResultPoint = hit.point;
                 }
             }
         }
 
-        o.transform.position = new Vector3(inResultPoint.x, inResultPoint.y, EXPLOSIONS_DEPTH);
+        result.transform.position = new Vector3(inResultPoint.x, inResultPoint.y, EXPLOSIONS_DEPTH);
 
-        Bravelio.Entities.Sounds.Sounds.Play(inSound, s.audio);
+        Bravelio.Entities.Sounds.Sounds.Play(inSound, resultScript.audio);
     }
 
     private void OnDestroy()
