@@ -31,7 +31,7 @@ public class BulletBehaviour : MonoBehaviour
     private Vector3 directionVector;
     private float collider_center;
 
-    private BulletType bt;
+    private BulletType bulletType;
 
     private float direction = 1f;
 	#endregion
@@ -68,11 +68,11 @@ public class BulletBehaviour : MonoBehaviour
 
         transform.position = origin;
 
-		bt = BulletType.Create(bulletInfo);
+		bulletType = BulletType.Create(bulletInfo);
 
-		rigidbody.velocity = bt.GetBulletVelocity(directionVector, inRelativeEnemyVelocity);
+		rigidbody.velocity = bulletType.GetBulletVelocity(directionVector, inRelativeEnemyVelocity);
 
-        rigidbody.useGravity = bt.UseBulletGravity;
+        rigidbody.useGravity = bulletType.UseBulletGravity;
 
         direction = bulletInfo.IsEnemy ? -1f : 1f;
         updateRotation();
@@ -97,7 +97,7 @@ public class BulletBehaviour : MonoBehaviour
             fireStream.transform.parent = transform;
             fireStream.transform.localPosition = Vector3.zero;
             fireStream.transform.localEulerAngles = Vector3.zero;
-            StartCoroutine(destroyAfter(fireStream, bt.Lifetime / 2));
+            StartCoroutine(destroyAfter(fireStream, bulletType.Lifetime / 2));
         }
 
         var trail = GetComponent<TrailRenderer>();
@@ -105,7 +105,7 @@ public class BulletBehaviour : MonoBehaviour
         trail.time = bulletInfo.TrailLength / rigidbody.velocity.magnitude;
 
         var collider = (BoxCollider)this.collider;
-        collider.size = new Vector3(bulletLength * bt.LengthScale, bulletInfo.TrailWidth,
+        collider.size = new Vector3(bulletLength * bulletType.LengthScale, bulletInfo.TrailWidth,
 			bulletInfo.Bullet != Bullet.FireStream ? bulletInfo.TrailWidth : FIRESTREAM_DEPTH);
         collider.center = new Vector3(direction * bulletLength / 2, 0);
 
@@ -113,7 +113,7 @@ public class BulletBehaviour : MonoBehaviour
 
         name = "BulletTrigger";
 
-        Destroy(gameObject, bt.Lifetime);
+        Destroy(gameObject, bulletType.Lifetime);
     }
 
     private IEnumerator destroyAfter(GameObject inGameObject, float inLifeTime)
@@ -164,7 +164,7 @@ public class BulletBehaviour : MonoBehaviour
         {
             if (hitUnit == null || hitUnit.Visibility)
             {
-                if (bt.IsExplodeAfterHit && explosionPrefab != null)
+                if (bulletType.IsExplodeAfterHit && explosionPrefab != null)
                 {
 					handleBulletHitResult<ExplosionBehaviour>(hitObject, explosionPrefab, hitPoint, Sounds.Sound.Explode);
 
@@ -183,12 +183,12 @@ public class BulletBehaviour : MonoBehaviour
 
                     }
                 }
-                else if (bt.IsCloudAfterHit && cloudPrefab != null)
+                else if (bulletType.IsCloudAfterHit && cloudPrefab != null)
                 {
                     handleBulletHitResult<CloudBehaviour>(hitObject, cloudPrefab, hitPoint, Sounds.Sound.Gas);
                 }
                 
-				var damage = hitUnit != null && bt.IsHarming(hitUnit.Unit.Unit) ? hitUnit.Harm(bulletInfo.AttackPower) : bulletInfo.AttackPower;
+				var damage = hitUnit != null && bulletType.IsHarming(hitUnit.Unit.Unit) ? hitUnit.Harm(bulletInfo.AttackPower) : bulletInfo.AttackPower;
 
                 if (damage > 0)
                 {
@@ -202,7 +202,7 @@ public class BulletBehaviour : MonoBehaviour
 
                             if (Mathf.Abs(_diff.x) <= bulletInfo.DamageArea)
                             {
-								if (_unit != hitUnit && bt.IsHarming(_unit.Unit.Unit))
+								if (_unit != hitUnit && bulletType.IsHarming(_unit.Unit.Unit))
                                 {
                                     damage = _unit.Harm(damage);
 
@@ -238,7 +238,7 @@ public class BulletBehaviour : MonoBehaviour
         var resultScript = result.GetComponent<ResultBehaviourClass>();
         resultScript.SetProperties(bulletInfo.DamageArea, bulletInfo.AttackPower);
 
-        if (bt.IsExplodeAfterHit || bt.IsCloudAfterHit)
+        if (bulletType.IsExplodeAfterHit || bulletType.IsCloudAfterHit)
         {
             if (directionVector != Vector3.zero && inHitObject.collider != null)
             {
