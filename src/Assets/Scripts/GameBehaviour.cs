@@ -119,9 +119,9 @@ public class GameBehaviour : MonoBehaviour
 
 		Level level = PlayerInfo.Instance.CurrentLevel;
 
-        string armyAtlasPBS = Armies.GetArmySceneAtlas(level.EnemyArmy);
-		BitmapAtlas armyAtlas = BitmapAtlases.Instance.Get(armyAtlasPBS);
-        Texture texture = Resources.Load(armyAtlasPBS) as Texture;
+        string armyAtlasSrc = Armies.GetArmySceneAtlas(level.EnemyArmy);
+		BitmapAtlas armyAtlas = BitmapAtlases.Instance.Get(armyAtlasSrc);
+        Texture texture = Resources.Load(armyAtlasSrc) as Texture;
 
         backMaterial.SetTexture("_MainTex", texture);
 		ArmyInfo armyInfo = Armies.GetArmy(level.EnemyArmy);
@@ -280,8 +280,8 @@ public class GameBehaviour : MonoBehaviour
 
 	private void handleObjectsUnderPoint(Vector3 inPosition)
 	{
-		var target = new Vector3(0, 0, 1);
-		var ray = new Ray(new Vector3(inPosition.x, inPosition.y, inPosition.z), target);
+		var direction = new Vector3(0, 0, 1);
+		var ray = new Ray(new Vector3(inPosition.x, inPosition.y, inPosition.z), direction);
 
 		var distance = UNITS_DEPTH + UNITS_DEPTH_RANGE - inPosition.z;
 		var hits = Physics.RaycastAll(ray, distance);
@@ -396,13 +396,13 @@ public class GameBehaviour : MonoBehaviour
 
 	private void setupBackgrounds(ArmyInfo inArmyInfo, BitmapAtlas inAtlas)
 	{
-		fillDictionaryWith("SecondBack", 	inAtlas.GetFrame(inArmyInfo.SecondBackSrc), inArmyInfo.SecondBackOffset);
-		fillDictionaryWith("ThirdBack", 	inAtlas.GetFrame(inArmyInfo.ThirdBackSrc), 	inArmyInfo.ThirdBackOffset);
-		fillDictionaryWith("Sky", 			inAtlas.GetFrame(inArmyInfo.SkyBackSrc), 	inArmyInfo.SkyBackOffset);
-		fillDictionaryWith("SkyFX", 		inAtlas.GetFrame(inArmyInfo.SkyFXBackSrc), 	inArmyInfo.SkyFXBackOffset);
+		setupBackground("SecondBack", 	inAtlas.GetFrame(inArmyInfo.SecondBackSrc), inArmyInfo.SecondBackOffset);
+		setupBackground("ThirdBack", 	inAtlas.GetFrame(inArmyInfo.ThirdBackSrc), 	inArmyInfo.ThirdBackOffset);
+		setupBackground("Sky", 			inAtlas.GetFrame(inArmyInfo.SkyBackSrc), 	inArmyInfo.SkyBackOffset);
+		setupBackground("SkyFX", 		inAtlas.GetFrame(inArmyInfo.SkyFXBackSrc), 	inArmyInfo.SkyFXBackOffset);
 	}
 
-	private void fillDictionaryWith(string inGameObjectName, Rect inAtlasFrame, Vector3 inOffset)
+	private void setupBackground(string inGameObjectName, Rect inAtlasFrame, Vector3 inOffset)
     {
 		GameObject prefab = GameObject.Find(inGameObjectName);
 
@@ -569,7 +569,7 @@ public class GameBehaviour : MonoBehaviour
 		GameController.Instance.CreateUnit(Unit.Unique, false, playerUnitStartPoint);
 	}
 
-	private void onStarted(Level level)
+	private void onStarted(Level inLevel)
 	{
 		setupBlockers();
 		createBases();
@@ -731,8 +731,8 @@ public class GameBehaviour : MonoBehaviour
 		var prefab = Instantiate(dropObjectPrefab) as GameObject;
 		prefab.transform.position = new Vector3(inPosition.x + random, inPosition.y, DROPS_DEPTH);
 
-		DropObjectBehaviour dropobjectScript = prefab.GetComponent<DropObjectBehaviour>();
-		dropobjectScript.Initialize(inDrop);
+		DropObjectBehaviour dropObjectScript = prefab.GetComponent<DropObjectBehaviour>();
+		dropObjectScript.Initialize(inDrop);
 	}
 
 	private void onUniqueUnitApplying(SkillInfo inSkill)
