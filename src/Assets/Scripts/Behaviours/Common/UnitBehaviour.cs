@@ -350,17 +350,17 @@ public class UnitBehaviour : MonoBehaviour
                     updateFireTime();
 
                     lastShotBullet = Instantiate(bulletPrefab) as GameObject;
-                    Vector3 lPoint = muzzleScript.GetFirePoint(currentDirection);
+                    Vector3 firePointOffset = muzzleScript.GetFirePoint(currentDirection);
 
-                    Vector3 point = transform.position + bodyScript.MuzzlePoint + lPoint;
+                    Vector3 point = transform.position + bodyScript.MuzzlePoint + firePointOffset;
 
                     BulletBehaviour bullet = lastShotBullet.GetComponent<BulletBehaviour>();
 
                     BulletInfo bInfo = unit.Bullet;
                     if (bInfo != null)
                     {
-                        Rigidbody enemy = attackingUnit != null ? attackingUnit.rigidbody : null;
-                        bullet.Initialize(bInfo, point, currentDirection, enemy != null ? enemy.velocity : Vector3.zero);
+                        Rigidbody targetRigidbody = attackingUnit != null ? attackingUnit.rigidbody : null;
+                        bullet.Initialize(bInfo, point, currentDirection, targetRigidbody != null ? targetRigidbody.velocity : Vector3.zero);
 
                         if (unit.LevelInfo.OneShot)
                         {
@@ -674,7 +674,7 @@ public class UnitBehaviour : MonoBehaviour
             return null;
         }
 
-        List<List<UnitBehaviour>> targetCommand =
+        List<List<UnitBehaviour>> targetTeam =
                 unit.IsEnemy ?
                     GameBehaviour.AliveUnits :
                     GameBehaviour.EnemyUnits;
@@ -682,9 +682,9 @@ public class UnitBehaviour : MonoBehaviour
         int targetCount = 0;
         int invisibleTargetCount = 0;
 
-        for (int i = 0; i < targetCommand.Count; i++)
+        for (int i = 0; i < targetTeam.Count; i++)
         {
-            List<UnitBehaviour> unitGroup = targetCommand[i];
+            List<UnitBehaviour> unitGroup = targetTeam[i];
             int groupCount = unitGroup.Count;
 
             targetCount += groupCount;
@@ -806,9 +806,9 @@ public class UnitBehaviour : MonoBehaviour
 
         foreach (RaycastHit hitInfo in collisions)
         {
-            GameObject gameObject = hitInfo.collider.gameObject;
+            GameObject hitObject = hitInfo.collider.gameObject;
 
-            if (gameObject.name == "Front")
+            if (hitObject.name == "Front")
             {
                 if ((unit.IsEnemy && (hitInfo.point.x > inEnemy.transform.position.x))
                     || (!unit.IsEnemy && (hitInfo.point.x < inEnemy.transform.position.x)))
