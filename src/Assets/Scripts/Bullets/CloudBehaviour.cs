@@ -89,12 +89,12 @@ internal class CloudBehaviour : BulletResultBehaviour {
         GameObject cloudWavePlane = Instantiate(wavePlanePrefab) as GameObject;
         waveRenderer = cloudWavePlane.renderer as MeshRenderer;
         var atlas = Bravelio.Utils.BitmapAtlases.Instance.Get("images/units");
-        var skullTexture = atlas.GetFrame("images/skills/skull");
+        var skullFrame = atlas.GetFrame("images/skills/skull");
         var size = waveRenderer.bounds.size;
-        var scale = new Vector3(skullTexture.width / size.x, skullTexture.height / size.y, -1);
+        var scale = new Vector3(skullFrame.width / size.x, skullFrame.height / size.y, -1);
         cloudWavePlane.transform.localScale = scale;
         waveRenderer.material.SetTextureScale("_MainTex", new Vector2(scale.x * size.x / atlas.TotalWidth, scale.y * size.y / atlas.TotalHeight));
-        waveRenderer.material.SetTextureOffset("_MainTex", new Vector2(skullTexture.x, 1 - skullTexture.y - scale.y * size.y / atlas.TotalHeight));
+        waveRenderer.material.SetTextureOffset("_MainTex", new Vector2(skullFrame.x, 1 - skullFrame.y - scale.y * size.y / atlas.TotalHeight));
         waveRenderer.material.SetColor("_Color", new Color(1, 1, 1, 0));
         MeshFilter filter = cloudWavePlane.GetComponent<MeshFilter>();
         waveMesh = filter.mesh;

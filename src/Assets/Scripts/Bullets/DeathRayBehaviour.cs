@@ -117,16 +117,16 @@ public class DeathRayBehaviour : MonoBehaviour {
     }
 
     private SpriteBehaviour attachFlare(string inName, out int inInitFrame, int inIndex, int inScale) {
-        GameObject obj = new GameObject(inName);
-        SpriteBehaviour script = obj.AddComponent<SpriteBehaviour>();
+        GameObject flareObject = new GameObject(inName);
+        SpriteBehaviour script = flareObject.AddComponent<SpriteBehaviour>();
         inInitFrame = randomizer.Next(RAY_SEQUENCE_FRAMES);
-        obj.renderer.castShadows = obj.renderer.receiveShadows = false;
+        flareObject.renderer.castShadows = flareObject.renderer.receiveShadows = false;
         script.Material = material;
         script.SetCenterPoint(new Vector2(inScale > 0 ? 0 : 1, 1));
         script.Initialize(new Rect(flaresSequence.x, flaresSequence.y, flaresSequence.width, flareHeight), inScale, 1);
         script.TextureOffset = new Vector2(0, inInitFrame * flareStep);
-        obj.transform.parent = flares.transform;
-        obj.transform.localPosition = new Vector3(0, -inIndex * flareHeight, 0);
+        flareObject.transform.parent = flares.transform;
+        flareObject.transform.localPosition = new Vector3(0, -inIndex * flareHeight, 0);
         return script;
     }
 }

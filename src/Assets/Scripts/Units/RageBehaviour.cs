@@ -37,12 +37,12 @@ class RageBehaviour : MonoBehaviour
 
 			Rect muzzleFrame = unitsAtlas.GetFrame(inUnit.Muzzle.Glow);
 			
-			Vector2 bindTranformMuzzlePoint = new Vector2(
+			Vector2 bindTransformMuzzlePoint = new Vector2(
 				(bodyOffsetX + bodySrcFrame.width * inMuzzleTransformPoint.x / inUnit.Body.TotalFrames) / bodyFrame.width,
 				(bodyOffsetY + bodySrcFrame.height * inMuzzleTransformPoint.y) / bodyFrame.height
 			);
 			
-			muzzleGlow.SetCenterPoint(bindTranformMuzzlePoint);
+			muzzleGlow.SetCenterPoint(bindTransformMuzzlePoint);
 			muzzleGlow.Initialize(muzzleFrame, 1, 1);
 			muzzleGlow.renderer.material.SetTextureOffset("_MainTex", new Vector2(muzzleFrame.x, -muzzleFrame.y));
 			muzzleGlow.transform.localPosition = inMuzzlePoint;

@@ -20,7 +20,7 @@ class FooterBehaviour : MonoBehaviour {
     /// <summary>
     /// Previous orthographic size.
     /// </summary>
-    private float prevOrtoSize;
+    private float prevOrthoSize;
     private Rect healthFrame = new Rect();
     private Rect progressHealthFrame = new Rect();
     private Rect backFrame = new Rect();
@@ -64,7 +64,7 @@ class FooterBehaviour : MonoBehaviour {
 	/// Update this instance.
 	/// </summary>
 	void Update () {
-        if (mainCamera.orthographicSize == prevOrtoSize || backScript == null || healthScript == null) { return; }
+        if (mainCamera.orthographicSize == prevOrthoSize || backScript == null || healthScript == null) { return; }
 
         float scale = backScale;
         
@@ -72,7 +72,7 @@ class FooterBehaviour : MonoBehaviour {
         healthScript.Initialize(progressHealthFrame, scale, scale);
         healthScript.transform.localPosition = new Vector3(HEALTH_X * scale, HEALTH_Y * scale, -0.1f);
 
-        prevOrtoSize = mainCamera.orthographicSize;
+        prevOrthoSize = mainCamera.orthographicSize;
         transform.position = mainCamera.ViewportToWorldPoint(new Vector3(0.5f, backFrame.height * scale / (mainCamera.orthographicSize * 4), mainCamera.near + 51f));
 	}
 	
