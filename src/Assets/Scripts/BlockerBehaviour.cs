@@ -22,8 +22,8 @@ public class BlockerBehaviour : MonoBehaviour
     {
         blocker = inBlocker.Blocker;
 
-        var sprites = BitmapAtlases.Instance.Get("images/units");
-        var frame = sprites.GetFrame(inBlocker.Src);
+        var atlas = BitmapAtlases.Instance.Get("images/units");
+        var frame = atlas.GetFrame(inBlocker.Src);
 
         var colliderSize = new Vector3(frame.width, frame.height, inSizeZ);
 

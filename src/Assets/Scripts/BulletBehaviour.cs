@@ -77,8 +77,8 @@ public class BulletBehaviour : MonoBehaviour
         direction = bulletInfo.IsEnemy ? -1f : 1f;
         updateRotation();
 
-        var sprites = BitmapAtlases.Instance.Get("images/units");
-        var frame = sprites.GetFrame(inInfo.Src);
+        var atlas = BitmapAtlases.Instance.Get("images/units");
+        var frame = atlas.GetFrame(inInfo.Src);
         var bulletLength = frame.width;
 
         sprite = GetComponent<SpriteBehaviour>();

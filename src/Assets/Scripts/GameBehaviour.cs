@@ -404,19 +404,19 @@ public class GameBehaviour : MonoBehaviour
 
 	private void setupBackground(string inGameObjectName, Rect inAtlasFrame, Vector3 inOffset)
     {
-		GameObject prefab = GameObject.Find(inGameObjectName);
+		GameObject background = GameObject.Find(inGameObjectName);
 
-		if (prefab != null)
+		if (background != null)
         {
 			if (inAtlasFrame.width > 0 && inAtlasFrame.height > 0)
             {
-				SpriteBehaviour spriteScript = prefab.GetComponent<SpriteBehaviour>();
+				SpriteBehaviour spriteScript = background.GetComponent<SpriteBehaviour>();
 				spriteScript.Initialize(inAtlasFrame, 1, 1);
 
-				prefab.transform.position = new Vector3(
+				background.transform.position = new Vector3(
 					0 + inOffset.x, 
-					prefab.transform.position.y - inAtlasFrame.height / 2 + inOffset.y, 
-					prefab.transform.position.z
+					background.transform.position.y - inAtlasFrame.height / 2 + inOffset.y, 
+					background.transform.position.z
 				);
 
 				this.backgrounds.Add(spriteScript);
@@ -424,7 +424,7 @@ public class GameBehaviour : MonoBehaviour
 			}
 			else
             {
-				Destroy(prefab);
+				Destroy(background);
 			}
 		}
     }
@@ -437,12 +437,12 @@ public class GameBehaviour : MonoBehaviour
 		{
 			foreach (float position in pair.Value)
 			{
-				GameObject prefab = Instantiate(blockerPrefab) as GameObject;
+				GameObject blocker = Instantiate(blockerPrefab) as GameObject;
 
 				Bounds b = GameObjectCollection.FrontRenderer.bounds;
-				prefab.transform.position = new Vector3(b.min.x + b.size.x * position, b.max.y, 0);
+				blocker.transform.position = new Vector3(b.min.x + b.size.x * position, b.max.y, 0);
 				
-				BlockerBehaviour scriptComponent = prefab.GetComponent<BlockerBehaviour>();
+				BlockerBehaviour scriptComponent = blocker.GetComponent<BlockerBehaviour>();
 				scriptComponent.Initialize(pair.Key, GameObjectCollection.FrontCollider.bounds.size.z);
 			}
 		}
@@ -728,10 +728,10 @@ public class GameBehaviour : MonoBehaviour
 	{
 		float random = randomizer.Next(DROP_RANDOM_RANGE) - 50;
 
-		var prefab = Instantiate(dropObjectPrefab) as GameObject;
-		prefab.transform.position = new Vector3(inPosition.x + random, inPosition.y, DROPS_DEPTH);
+		var dropObject = Instantiate(dropObjectPrefab) as GameObject;
+		dropObject.transform.position = new Vector3(inPosition.x + random, inPosition.y, DROPS_DEPTH);
 
-		DropObjectBehaviour dropObjectScript = prefab.GetComponent<DropObjectBehaviour>();
+		DropObjectBehaviour dropObjectScript = dropObject.GetComponent<DropObjectBehaviour>();
 		dropObjectScript.Initialize(inDrop);
 	}
 
@@ -779,11 +779,11 @@ public class GameBehaviour : MonoBehaviour
 
 	private void placeMine(Vector3 inPosition)
 	{
-		GameObject prefab = Instantiate(blockerPrefab) as GameObject;
+		GameObject mine = Instantiate(blockerPrefab) as GameObject;
 
 		Bounds b = GameObjectCollection.FrontRenderer.bounds;
-		prefab.transform.position = new Vector3(inPosition.x, b.max.y, 0);
-		BlockerBehaviour scriptComponent = prefab.GetComponent<BlockerBehaviour>();
+		mine.transform.position = new Vector3(inPosition.x, b.max.y, 0);
+		BlockerBehaviour scriptComponent = mine.GetComponent<BlockerBehaviour>();
 		scriptComponent.Initialize(Blockers.GetBlocker(Blocker.Mines), GameObjectCollection.FrontCollider.bounds.size.z);
 	}
 
