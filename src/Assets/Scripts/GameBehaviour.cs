@@ -119,9 +119,9 @@ public class GameBehaviour : MonoBehaviour
 
 		Level level = PlayerInfo.Instance.CurrentLevel;
 
-        string armyAtlasPBS = Armies.GetArmySceneAtlas(level.EnemyArmy);
-		BitmapAtlas armyAtlas = BitmapAtlases.Instance.Get(armyAtlasPBS);
-        Texture texture = Resources.Load(armyAtlasPBS) as Texture;
+        string armyAtlasSrc = Armies.GetArmySceneAtlas(level.EnemyArmy);
+		BitmapAtlas armyAtlas = BitmapAtlases.Instance.Get(armyAtlasSrc);
+        Texture texture = Resources.Load(armyAtlasSrc) as Texture;
 
         backMaterial.SetTexture("_MainTex", texture);
 		ArmyInfo armyInfo = Armies.GetArmy(level.EnemyArmy);
@@ -280,8 +280,8 @@ public class GameBehaviour : MonoBehaviour
 
 	private void handleObjectsUnderPoint(Vector3 inPosition)
 	{
-		var target = new Vector3(0, 0, 1);
-		var ray = new Ray(new Vector3(inPosition.x, inPosition.y, inPosition.z), target);
+		var direction = new Vector3(0, 0, 1);
+		var ray = new Ray(new Vector3(inPosition.x, inPosition.y, inPosition.z), direction);
 
 		var distance = UNITS_DEPTH + UNITS_DEPTH_RANGE - inPosition.z;
 		var hits = Physics.RaycastAll(ray, distance);
@@ -347,14 +347,14 @@ public class GameBehaviour : MonoBehaviour
 	{
 		Camera.mainCamera.transform.position = new Vector3(0, 0, CAM_Z);
 		cameraScript = Camera.mainCamera.gameObject.GetComponent<Ortho2dCamera>();
-		cameraScript.InitializeSize(1280, 800);
+		cameraScript.InitializeSize(MainSceneBehaviour.STAGE_WIDTH, MainSceneBehaviour.STAGE_HEIGHT);
 
 		startViewHeightMargin = 400 - Camera.mainCamera.orthographicSize;
 		cameraScript.SetSize(Screen.height / 2f);
 
 		scroll(0);
 
-		CAM_RIGHT_EDGE = frontRenderer.bounds.size.x - 1280;
+		CAM_RIGHT_EDGE = frontRenderer.bounds.size.x - MainSceneBehaviour.STAGE_WIDTH;
 	}
 
 	private void setupEdgeTriggers()
@@ -396,27 +396,27 @@ public class GameBehaviour : MonoBehaviour
 
 	private void setupBackgrounds(ArmyInfo inArmyInfo, BitmapAtlas inAtlas)
 	{
-		fillDictionaryWith("SecondBack", 	inAtlas.GetFrame(inArmyInfo.SecondBackSrc), inArmyInfo.SecondBackOffset);
-		fillDictionaryWith("ThirdBack", 	inAtlas.GetFrame(inArmyInfo.ThirdBackSrc), 	inArmyInfo.ThirdBackOffset);
-		fillDictionaryWith("Sky", 			inAtlas.GetFrame(inArmyInfo.SkyBackSrc), 	inArmyInfo.SkyBackOffset);
-		fillDictionaryWith("SkyFX", 		inAtlas.GetFrame(inArmyInfo.SkyFXBackSrc), 	inArmyInfo.SkyFXBackOffset);
+		setupBackground("SecondBack", 	inAtlas.GetFrame(inArmyInfo.SecondBackSrc), inArmyInfo.SecondBackOffset);
+		setupBackground("ThirdBack", 	inAtlas.GetFrame(inArmyInfo.ThirdBackSrc), 	inArmyInfo.ThirdBackOffset);
+		setupBackground("Sky", 			inAtlas.GetFrame(inArmyInfo.SkyBackSrc), 	inArmyInfo.SkyBackOffset);
+		setupBackground("SkyFX", 		inAtlas.GetFrame(inArmyInfo.SkyFXBackSrc), 	inArmyInfo.SkyFXBackOffset);
 	}
 
-	private void fillDictionaryWith(string inGameObjectName, Rect inAtlasFrame, Vector3 inOffset)
+	private void setupBackground(string inGameObjectName, Rect inAtlasFrame, Vector3 inOffset)
     {
-		GameObject prefab = GameObject.Find(inGameObjectName);
+		GameObject background = GameObject.Find(inGameObjectName);
 
-		if (prefab != null)
+		if (background != null)
         {
 			if (inAtlasFrame.width > 0 && inAtlasFrame.height > 0)
             {
-				SpriteBehaviour spriteScript = prefab.GetComponent<SpriteBehaviour>();
+				SpriteBehaviour spriteScript = background.GetComponent<SpriteBehaviour>();
 				spriteScript.Initialize(inAtlasFrame, 1, 1);
 
-				prefab.transform.position = new Vector3(
+				background.transform.position = new Vector3(
 					0 + inOffset.x, 
-					prefab.transform.position.y - inAtlasFrame.height / 2 + inOffset.y, 
-					prefab.transform.position.z
+					background.transform.position.y - inAtlasFrame.height / 2 + inOffset.y, 
+					background.transform.position.z
 				);
 
 				this.backgrounds.Add(spriteScript);
@@ -424,7 +424,7 @@ public class GameBehaviour : MonoBehaviour
 			}
 			else
             {
-				Destroy(prefab);
+				Destroy(background);
 			}
 		}
     }
@@ -437,12 +437,12 @@ public class GameBehaviour : MonoBehaviour
 		{
 			foreach (float position in pair.Value)
 			{
-				GameObject prefab = Instantiate(blockerPrefab) as GameObject;
+				GameObject blocker = Instantiate(blockerPrefab) as GameObject;
 
 				Bounds b = GameObjectCollection.FrontRenderer.bounds;
-				prefab.transform.position = new Vector3(b.min.x + b.size.x * position, b.max.y, 0);
+				blocker.transform.position = new Vector3(b.min.x + b.size.x * position, b.max.y, 0);
 				
-				BlockerBehaviour scriptComponent = prefab.GetComponent<BlockerBehaviour>();
+				BlockerBehaviour scriptComponent = blocker.GetComponent<BlockerBehaviour>();
 				scriptComponent.Initialize(pair.Key, GameObjectCollection.FrontCollider.bounds.size.z);
 			}
 		}
@@ -569,7 +569,7 @@ public class GameBehaviour : MonoBehaviour
 		GameController.Instance.CreateUnit(Unit.Unique, false, playerUnitStartPoint);
 	}
 
-	private void onStarted(Level level)
+	private void onStarted(Level inLevel)
 	{
 		setupBlockers();
 		createBases();
@@ -728,11 +728,11 @@ public class GameBehaviour : MonoBehaviour
 	{
 		float random = randomizer.Next(DROP_RANDOM_RANGE) - 50;
 
-		var prefab = Instantiate(dropObjectPrefab) as GameObject;
-		prefab.transform.position = new Vector3(inPosition.x + random, inPosition.y, DROPS_DEPTH);
+		var dropObject = Instantiate(dropObjectPrefab) as GameObject;
+		dropObject.transform.position = new Vector3(inPosition.x + random, inPosition.y, DROPS_DEPTH);
 
-		DropObjectBehaviour dropobjectScript = prefab.GetComponent<DropObjectBehaviour>();
-		dropobjectScript.Initialize(inDrop);
+		DropObjectBehaviour dropObjectScript = dropObject.GetComponent<DropObjectBehaviour>();
+		dropObjectScript.Initialize(inDrop);
 	}
 
 	private void onUniqueUnitApplying(SkillInfo inSkill)
@@ -779,11 +779,11 @@ public class GameBehaviour : MonoBehaviour
 
 	private void placeMine(Vector3 inPosition)
 	{
-		GameObject prefab = Instantiate(blockerPrefab) as GameObject;
+		GameObject mine = Instantiate(blockerPrefab) as GameObject;
 
 		Bounds b = GameObjectCollection.FrontRenderer.bounds;
-		prefab.transform.position = new Vector3(inPosition.x, b.max.y, 0);
-		BlockerBehaviour scriptComponent = prefab.GetComponent<BlockerBehaviour>();
+		mine.transform.position = new Vector3(inPosition.x, b.max.y, 0);
+		BlockerBehaviour scriptComponent = mine.GetComponent<BlockerBehaviour>();
 		scriptComponent.Initialize(Blockers.GetBlocker(Blocker.Mines), GameObjectCollection.FrontCollider.bounds.size.z);
 	}
 

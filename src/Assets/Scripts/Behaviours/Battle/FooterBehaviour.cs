@@ -20,7 +20,7 @@ class FooterBehaviour : MonoBehaviour {
     /// <summary>
     /// Previous orthographic size.
     /// </summary>
-    private float prevOrtoSize;
+    private float prevOrthoSize;
     private Rect healthFrame = new Rect();
     private Rect progressHealthFrame = new Rect();
     private Rect backFrame = new Rect();
@@ -35,7 +35,7 @@ class FooterBehaviour : MonoBehaviour {
 		BitmapAtlas atlas = BitmapAtlases.Instance.Get("images/main");
 		backFrame = atlas.GetFrame("images/mainscene/footer");
 
-        backFrameScale = 1280f / backFrame.width;
+        backFrameScale = MainSceneBehaviour.STAGE_WIDTH / backFrame.width;
 		backScript.Initialize(backFrame, backFrameScale, 1f);
 
 		atlas = BitmapAtlases.Instance.Get("images/main");
@@ -64,18 +64,16 @@ class FooterBehaviour : MonoBehaviour {
 	/// Update this instance.
 	/// </summary>
 	void Update () {
-        if (mainCamera.orthographicSize == prevOrtoSize || backScript == null || healthScript == null) { return; }
+        if (mainCamera.orthographicSize == prevOrthoSize || backScript == null || healthScript == null) { return; }
 
         float scale = backScale;
-        Vector3 pos;
         
         backScript.Initialize(backFrame, scale * backFrameScale, scale);
         healthScript.Initialize(progressHealthFrame, scale, scale);
         healthScript.transform.localPosition = new Vector3(HEALTH_X * scale, HEALTH_Y * scale, -0.1f);
 
-        prevOrtoSize = mainCamera.orthographicSize;
-        pos = mainCamera.ViewportToWorldPoint(new Vector3(0.5f, backFrame.height * scale / (mainCamera.orthographicSize * 4), mainCamera.near + 51f));
-        transform.position = pos;
+        prevOrthoSize = mainCamera.orthographicSize;
+        transform.position = mainCamera.ViewportToWorldPoint(new Vector3(0.5f, backFrame.height * scale / (mainCamera.orthographicSize * 4), mainCamera.near + 51f));
 	}
 	
     private void OnDestroy() {
