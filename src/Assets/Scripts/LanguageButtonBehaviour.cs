@@ -28,11 +28,11 @@ internal class LanguageButtonBehaviour : ButtonBehaviour
 		this.setupBack("images/menus", inViewSrc, this.BACK_POS);
 		this.setupLabel();
 
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 
-		Vector3 localPosition = new Vector3(-this.button_width / 2f, 0f, 0f) * num;
+		Vector3 localPosition = new Vector3(-this.button_width / 2f, 0f, 0f) * widthScale;
 		this.back.transform.localPosition = localPosition;
 
 		this.label.Text = Localizer.Localize(inLabel);

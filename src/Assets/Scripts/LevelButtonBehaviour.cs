@@ -45,42 +45,42 @@ internal class LevelButtonBehaviour : ButtonBehaviour
 		this.setupRank();
 		this.setupLabel();
 
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 
-		num2 = Math.Min(Math.Min(num2, (float)Screen.height / this.SCENE_HEIGHT) * 0.8f, 1f);
+		heightScale = Math.Min(Math.Min(heightScale, (float)Screen.height / this.SCENE_HEIGHT) * 0.8f, 1f);
 
-		this.transform.localScale = new Vector3(num2, num2, 1f);
+		this.transform.localScale = new Vector3(heightScale, heightScale, 1f);
 		this.labelPos = this.LABEL_POS;
 		this.updateLabelPosition();
 	}
 
 	private void setupLevelNumber()
 	{
-		char[] array = (this.levelEntity.Id + 1).ToString().ToCharArray();
-		float num = 0f;
+		char[] digits = (this.levelEntity.Id + 1).ToString().ToCharArray();
+		float numberWidth = 0f;
 
-		float num2 = 0f;
+		float overlap = 0f;
 
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < digits.Length; i++)
 		{
 			GameObject gameObject = new GameObject();
-			gameObject.name = array[i].ToString();
+			gameObject.name = digits[i].ToString();
 			SpriteBehaviour spriteBehaviour = gameObject.AddComponent<SpriteBehaviour>();
 			gameObject.renderer.castShadows = (gameObject.renderer.receiveShadows = false);
 			spriteBehaviour.Material = this.material;
-			int num3 = int.Parse(array[i].ToString());
+			int digit = int.Parse(digits[i].ToString());
 
-			Rect rect = this.setTexture(gameObject, "images/menus", (!this.isEnabled) ? ResourcesCollection.LevelsDisabled[num3] : ResourcesCollection.LevelsNormal[num3], this.DIGHT_POS);
+			Rect rect = this.setTexture(gameObject, "images/menus", (!this.isEnabled) ? ResourcesCollection.LevelsDisabled[digit] : ResourcesCollection.LevelsNormal[digit], this.DIGHT_POS);
 
 			gameObject.transform.parent = this.level.transform;
-			gameObject.transform.localPosition = new Vector3(rect.width / 2f + num - num2, 0f, 0f);
+			gameObject.transform.localPosition = new Vector3(rect.width / 2f + numberWidth - overlap, 0f, 0f);
 
-			num = gameObject.transform.localPosition.x + rect.width / 2f;
-			num2 = rect.width / 5f;
+			numberWidth = gameObject.transform.localPosition.x + rect.width / 2f;
+			overlap = rect.width / 5f;
 		}
-		this.level.transform.localPosition = this.LEVEL_POS - Vector3.right * num / 2f;
+		this.level.transform.localPosition = this.LEVEL_POS - Vector3.right * numberWidth / 2f;
 	}
 
 	private void setupRank()

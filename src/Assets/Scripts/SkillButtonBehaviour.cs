@@ -65,12 +65,12 @@ internal class SkillButtonBehaviour : ButtonBehaviour, ICooldownable
 
 	public void StartCreating(CreatedCallback inSkillCreatedCallback)
 	{
-		this.createdCallback = delegate(object _o)
+		this.createdCallback = delegate(object inSkill)
 		{
 			this.onSkillReady();
 			if (inSkillCreatedCallback != null)
 			{
-				inSkillCreatedCallback(_o);
+				inSkillCreatedCallback(inSkill);
 			}
 		};
 		this.startCreatingUnit();

@@ -113,9 +113,9 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.back.renderer.material.SetFloat("_Cutoff", 1f);
 		this.setupFrame();
 		this.setupCollider((float)this.button_width / 2f + this.panel_width, (float)this.button_height, 10f, (this.panel_width - (float)this.button_width / 2f) / 2f);
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 	}
 
 	protected void setupCollider(float inWidth, float inHeight, float inDepth, float inCenter)

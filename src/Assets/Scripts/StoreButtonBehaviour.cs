@@ -14,11 +14,11 @@ internal class StoreButtonBehaviour : ButtonBehaviour
 		this.setupBack("images/menus", inViewSrc, this.BACK_POS);
 		this.setupLabel();
 
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 		
-		this.labelPos = new Vector2(0f, inLabelOffsetY) * num;
+		this.labelPos = new Vector2(0f, inLabelOffsetY) * widthScale;
 		this.updateLabelPosition();
 	}
 

@@ -55,9 +55,9 @@ internal class UpgradeButtonBehaviour : UnitButtonBehaviour, ISelectable
 	{
 		base.setupBack("images/main", this.unit.UpgradeSrc, this.BACK_POS);
 		this.setTexture(this.frame, "images/main", "images/buttons/upgrade/frame", this.FRAME_POS);
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 	}
 
 	private void Update()

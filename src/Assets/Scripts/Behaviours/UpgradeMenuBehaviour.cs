@@ -203,16 +203,16 @@ public class UpgradeMenuBehaviour : MenuBehaviour
 			if (unitInfo.Unit != Bravelio.Enums.Unit.Unique)
 			{
 				int currentItems = columns;
-    			int currentIndex2 = currentIndex;
+    			int indexInRows = currentIndex;
     			
     			if (currentIndex >= (totalItemsInFullRows))
     			{
     			    currentItems = units.Length - totalItemsInFullRows;   
-    			    currentIndex2 = currentIndex - totalItemsInFullRows;
+    			    indexInRows = currentIndex - totalItemsInFullRows;
     			}
     			
     			float width = (Screen.width - padding - buttonsAreaWidth) / (currentItems + 1);
-    			float x = padding + width*(currentIndex2 % currentItems + 0.5f);
+    			float x = padding + width*(indexInRows % currentItems + 0.5f);
     			float y = topIndent + height*(currentIndex / columns + 0.5f); 
     			
     			GameObject button = Instantiate(upgradeButtonPrefab) as GameObject; 

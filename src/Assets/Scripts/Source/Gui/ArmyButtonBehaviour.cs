@@ -32,9 +32,9 @@ internal class ArmyButtonBehaviour : ButtonBehaviour
         setupRank();
         setupLabel();
 
-        float first_border;
-        float second_border;
-        tuneUpSize( out first_border, out second_border );
+        float widthScale;
+        float heightScale;
+        tuneUpSize( out widthScale, out heightScale );
 
         labelPos = new Vector3( 0, -button_height/2, 0 );
         medalPos = new Vector3( button_width/2 - 2 * medal_width/3, -( button_height-medal_height)/2, -1 );
