@@ -73,7 +73,7 @@ internal class SkillButtonBehaviour : ButtonBehaviour, ICooldownable
 				inSkillCreatedCallback(inSkill);
 			}
 		};
-		this.startCreatingUnit();
+		this.startCreatingSkill();
 	}
 
 	public void Cancel()
@@ -126,7 +126,7 @@ internal class SkillButtonBehaviour : ButtonBehaviour, ICooldownable
 		this.startCreateTime = 0f;
 	}
 
-	private void startCreatingUnit()
+	private void startCreatingSkill()
 	{
 		if (this.startCreateTime == 0f)
 		{

@@ -128,14 +128,14 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 	private void setupPanel()
 	{
 		BitmapAtlas bitmapAtlas = BitmapAtlases.Instance.Get("images/main");
-		Rect frame = bitmapAtlas.GetFrame("images/buttons/skills/middle");
-		this.panelMiddle.Initialize(frame, 1f, 1f);
+		Rect middleFrame = bitmapAtlas.GetFrame("images/buttons/skills/middle");
+		this.panelMiddle.Initialize(middleFrame, 1f, 1f);
 		this.panelMiddle.SetCenterPoint(new Vector2(0f, 0.5f));
 		this.panelMiddle.transform.localPosition = this.PANEL_POS;
-		Rect rect = this.setTexture(this.panelEdge, "images/main", "images/buttons/skills/edge", this.EDGE_POS + Vector3.right * frame.width);
+		Rect edgeFrame = this.setTexture(this.panelEdge, "images/main", "images/buttons/skills/edge", this.EDGE_POS + Vector3.right * middleFrame.width);
 		this.panelEdge.SetCenterPoint(new Vector2(0f, 0.5f));
-		this.panel_width = frame.width + rect.width;
-		this.panel_height = rect.height;
+		this.panel_width = middleFrame.width + edgeFrame.width;
+		this.panel_height = edgeFrame.height;
 	}
 
 	private void setupFrame()

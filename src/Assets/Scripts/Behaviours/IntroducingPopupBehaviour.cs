@@ -13,9 +13,9 @@ internal class IntroducingPopupBehaviour : PopupBehaviour
 		private Rect 	frame;
 		private string	label;
 
-		public PopupBoxViewHandler (string inLabelKey, Rect inFrame)
+		public PopupBoxViewHandler (string inLabel, Rect inFrame)
 		{
-			label = inLabelKey;
+			label = inLabel;
 			frame = inFrame;
 		}
 		

@@ -469,12 +469,12 @@ public class GameGUIBehaviour : MonoBehaviour
         {
             AdsManager.InitializeInterstital();
         }
-        GameObject[] enemies = GameObject.FindGameObjectsWithTag("Friend");
-        if (enemies != null)
+        GameObject[] friends = GameObject.FindGameObjectsWithTag("Friend");
+        if (friends != null)
         {
-            foreach(GameObject enemyObject in enemies)
+            foreach(GameObject friendObject in friends)
             {
-                UnitBehaviour unitScript = enemyObject.GetComponent<UnitBehaviour>();
+                UnitBehaviour unitScript = friendObject.GetComponent<UnitBehaviour>();
                 unitScript.Disable();
             }
         }
