@@ -28,7 +28,7 @@ internal class LevelButtonBehaviour : ButtonBehaviour
 
 	private readonly Vector3 BACK_POS = new Vector3(0f, 0f, 3f);
 
-	private readonly Vector3 DIGHT_POS = new Vector3(0f, 0f, 2f);
+	private readonly Vector3 DIGIT_POS = new Vector3(0f, 0f, 2f);
 
 	private readonly Vector3 LEVEL_POS = new Vector3(0f, 0f, 1f);
 
@@ -72,7 +72,7 @@ internal class LevelButtonBehaviour : ButtonBehaviour
 			spriteBehaviour.Material = this.material;
 			int digit = int.Parse(digits[i].ToString());
 
-			Rect rect = this.setTexture(gameObject, "images/menus", (!this.isEnabled) ? ResourcesCollection.LevelsDisabled[digit] : ResourcesCollection.LevelsNormal[digit], this.DIGHT_POS);
+			Rect rect = this.setTexture(gameObject, "images/menus", (!this.isEnabled) ? ResourcesCollection.LevelsDisabled[digit] : ResourcesCollection.LevelsNormal[digit], this.DIGIT_POS);
 
 			gameObject.transform.parent = this.level.transform;
 			gameObject.transform.localPosition = new Vector3(rect.width / 2f + numberWidth - overlap, 0f, 0f);

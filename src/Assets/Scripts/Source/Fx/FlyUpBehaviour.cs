@@ -9,8 +9,8 @@ class FlyUpBehaviour : MonoBehaviour
 	
 	private GUIText labelField = null;
 	
-	private float y_queff;
-	private float a_queff;
+	private float y_coeff;
+	private float a_coeff;
 
 	private float duration;
 	private float startAnimationTime;
@@ -21,8 +21,8 @@ class FlyUpBehaviour : MonoBehaviour
     {
         duration = inDuration;
         
-        a_queff = 1.0f / ( inDuration * inDuration );
-        y_queff = inDistance * a_queff;
+        a_coeff = 1.0f / ( inDuration * inDuration );
+        y_coeff = inDistance * a_coeff;
         
 		setupText( inText );
         
@@ -52,7 +52,7 @@ class FlyUpBehaviour : MonoBehaviour
 				return;
 			}
 			
-			Vector3 move = new Vector3( 0, y_queff * ( elapsedTime * elapsedTime ) );
+			Vector3 move = new Vector3( 0, y_coeff * ( elapsedTime * elapsedTime ) );
 			
 			Color labelColor = Color.yellow;
 			labelColor.a = 1 - ( elapsedTime / duration );

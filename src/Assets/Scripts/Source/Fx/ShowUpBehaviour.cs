@@ -10,14 +10,14 @@ class ShowUpBehaviour : MonoBehaviour
 	private bool isAbleToPlay = false;
 	
 	private float startAnimationTime;
-	private float scale_queff;
+	private float scale_coeff;
 	private float duration;
 	
 	private float max_scale = 6.0f;
 	
 	public void Initialize( string inText, float inDuration )
     {
-    	scale_queff = ( max_scale - 1 ) / ( inDuration * inDuration );
+    	scale_coeff = ( max_scale - 1 ) / ( inDuration * inDuration );
     	
         duration = inDuration;
         
@@ -58,7 +58,7 @@ class ShowUpBehaviour : MonoBehaviour
 				labelColor.a = 1.0f - (4 * (duration_percent - 0.5f) * (duration_percent - 0.5f));
 		        labelField.material.color = labelColor;
 
-		        labelField.transform.localScale = Vector3.one*(max_scale - scale_queff * ( elapsedTime * elapsedTime ));
+		        labelField.transform.localScale = Vector3.one*(max_scale - scale_coeff * ( elapsedTime * elapsedTime ));
 			}
 		}
 	}
