@@ -32,8 +32,7 @@ internal class LanguageButtonBehaviour : ButtonBehaviour
 		float heightScale;
 		this.tuneUpSize(out widthScale, out heightScale);
 
-		Vector3 localPosition = new Vector3(-this.button_width / 2f, 0f, 0f) * widthScale;
-		this.back.transform.localPosition = localPosition;
+		this.back.transform.localPosition = new Vector3(-this.button_width / 2f, 0f, 0f) * widthScale;
 
 		this.label.Text = Localizer.Localize(inLabel);
 		this.labelPos = new Vector2(this.button_width * 0.25f, 0f);

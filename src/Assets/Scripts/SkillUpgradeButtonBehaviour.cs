@@ -65,8 +65,8 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.shells = inShells;
 		this.isEnabled = PlayerInfo.Instance.CurrentArmy.IsSkillAvailable(this.skill.Skill);
 		this.setupBack();
-		this.numberPos = new Vector2((float)this.button_width / 2f, this.panel_height / 2f) + this.NUMBER_OFFSET;
-		this.shellsPos = new Vector2((float)this.button_width / 2f, this.panel_height / 2f) + new Vector2(this.SHELLS_OFFSET.x, this.SHELLS_OFFSET.y);
+		this.numberPos = new Vector2(this.button_width / 2f, this.panel_height / 2f) + this.NUMBER_OFFSET;
+		this.shellsPos = new Vector2(this.button_width / 2f, this.panel_height / 2f) + new Vector2(this.SHELLS_OFFSET.x, this.SHELLS_OFFSET.y);
 		this.labelPos = new Vector2(this.panel_width, -this.panel_height / 2f) + this.LABEL_OFFSET;
 		this.setupLabel();
 	}
@@ -91,17 +91,15 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 				this.panelMiddle.renderer.material.SetColor("_Color", SkillUpgradeButtonBehaviour.SELECTED_COLOR);
 				Material material = this.frame.renderer.material;
 				this.frame.Material = material;
-				Material material2 = material;
-				this.panelEdge.Material = material2;
-				this.panelMiddle.Material = material2;
+				this.panelEdge.Material = material;
+				this.panelMiddle.Material = material;
 			}
 			else
 			{
 				Material material = this.material;
 				this.frame.Material = material;
-				Material material2 = material;
-				this.panelEdge.Material = material2;
-				this.panelMiddle.Material = material2;
+				this.panelEdge.Material = material;
+				this.panelMiddle.Material = material;
 			}
 		}
 	}
@@ -112,7 +110,7 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.setupBack("images/gradients", this.skill.Src, this.BACK_POS);
 		this.back.renderer.material.SetFloat("_Cutoff", 1f);
 		this.setupFrame();
-		this.setupCollider((float)this.button_width / 2f + this.panel_width, (float)this.button_height, 10f, (this.panel_width - (float)this.button_width / 2f) / 2f);
+		this.setupCollider(this.button_width / 2f + this.panel_width, this.button_height, 10f, (this.panel_width - this.button_width / 2f) / 2f);
 		float widthScale;
 		float heightScale;
 		this.tuneUpSize(out widthScale, out heightScale);

@@ -31,7 +31,7 @@ internal class UnitButtonBehaviour : ButtonBehaviour
 		Rect frame = bitmapAtlas.GetFrame("images/buttons/units/unit_level");
 		this.levelStars.Initialize(new Rect(frame.x, frame.y, (this.unit.LevelInfo != null) ? ((float)(this.unit.LevelInfo.UpgradeLevel + 1) * frame.width / 3f) : 0f, frame.height), 1f, 1f);
 		this.levelStars.SetCenterPoint(new Vector2(0f, 0.5f));
-		this.levelStars.transform.localPosition = new Vector3(-(float)this.button_width / 2f, (this.button_height - frame.height) / 2f, this.starsPosition.z);
+		this.levelStars.transform.localPosition = new Vector3(-this.button_width / 2f, (this.button_height - frame.height) / 2f, this.starsPosition.z);
 	}
 
 	protected virtual Vector3 starsPosition

@@ -301,7 +301,7 @@ public class UpgradeMenuBehaviour : MenuBehaviour
 			SelectableButtonBehaviour script = button.GetComponent<SelectableButtonBehaviour>();
 			if (script != null && script is ISelectable)
 			{
-				(script as ISelectable).IsSelected = (script == (ButtonBehaviour)inButtonScript);
+				(script as ISelectable).IsSelected = (script == inButtonScript);
 			}
 		}
 	}
