@@ -221,9 +221,9 @@ public class GameGUIBehaviour : MonoBehaviour
         Vector3 begin = mainCamera.ScreenToWorldPoint(new Vector3(Screen.width - BUTTONS_PADDING, Screen.height - BUTTONS_PADDING, mainCamera.near + 1f));
         menuButtons = new GameObject[]
         {
-            attachMainSceneButton(Sounds.MuteSounds ? "images/buttons/mainscene/sound_on" : "images/buttons/mainscene/sound_off", onSoundsClicked, begin + Vector3.left * buttonScale * 70f * j++),
-            attachMainSceneButton("images/buttons/mainscene/pause", onPauseClicked, begin + Vector3.left * buttonScale * 70f * j++),
-            attachMainSceneButton("images/buttons/mainscene/ff", onSpeedClicked, begin + Vector3.left * buttonScale * 70f * j++)
+            attachMainSceneButton(Sounds.MuteSounds ? "images/buttons/mainscene/sound_on" : "images/buttons/mainscene/sound_off", onSoundsClicked, begin + Vector3.left * buttonScale * BUTTONS_STEP * j++),
+            attachMainSceneButton("images/buttons/mainscene/pause", onPauseClicked, begin + Vector3.left * buttonScale * BUTTONS_STEP * j++),
+            attachMainSceneButton("images/buttons/mainscene/ff", onSpeedClicked, begin + Vector3.left * buttonScale * BUTTONS_STEP * j++)
         };
         speedUpButtonScript = menuButtons[menuButtons.Length - 1].GetComponent<CommonButtonBehaviour>();
     }
@@ -450,7 +450,7 @@ public class GameGUIBehaviour : MonoBehaviour
         stageTimerScript.StartTimer(inLevel.FastLevelTime);
         stageTimerScript.transform.parent = mainCamera.transform;
         stageTimerScript.Show(true);
-        balanceText.transform.position = new Vector3(0.825f, 0.078f, mainCamera.near + 40f);
+        balanceText.transform.position = new Vector3(0.825f, 0.078f, mainCamera.near + BALANCE_DEPTH);
         if (popup != null)
         {
             Destroy(popup);
