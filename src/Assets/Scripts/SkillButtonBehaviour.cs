@@ -65,15 +65,15 @@ internal class SkillButtonBehaviour : ButtonBehaviour, ICooldownable
 
 	public void StartCreating(CreatedCallback inSkillCreatedCallback)
 	{
-		this.createdCallback = delegate(object _o)
+		this.createdCallback = delegate(object inSkill)
 		{
 			this.onSkillReady();
 			if (inSkillCreatedCallback != null)
 			{
-				inSkillCreatedCallback(_o);
+				inSkillCreatedCallback(inSkill);
 			}
 		};
-		this.startCreatingUnit();
+		this.startCreatingSkill();
 	}
 
 	public void Cancel()
@@ -126,7 +126,7 @@ internal class SkillButtonBehaviour : ButtonBehaviour, ICooldownable
 		this.startCreateTime = 0f;
 	}
 
-	private void startCreatingUnit()
+	private void startCreatingSkill()
 	{
 		if (this.startCreateTime == 0f)
 		{

@@ -65,8 +65,8 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.shells = inShells;
 		this.isEnabled = PlayerInfo.Instance.CurrentArmy.IsSkillAvailable(this.skill.Skill);
 		this.setupBack();
-		this.numberPos = new Vector2((float)this.button_width / 2f, this.panel_height / 2f) + this.NUMBER_OFFSET;
-		this.shellsPos = new Vector2((float)this.button_width / 2f, this.panel_height / 2f) + new Vector2(this.SHELLS_OFFSET.x, this.SHELLS_OFFSET.y);
+		this.numberPos = new Vector2(this.button_width / 2f, this.panel_height / 2f) + this.NUMBER_OFFSET;
+		this.shellsPos = new Vector2(this.button_width / 2f, this.panel_height / 2f) + new Vector2(this.SHELLS_OFFSET.x, this.SHELLS_OFFSET.y);
 		this.labelPos = new Vector2(this.panel_width, -this.panel_height / 2f) + this.LABEL_OFFSET;
 		this.setupLabel();
 	}
@@ -91,17 +91,15 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 				this.panelMiddle.renderer.material.SetColor("_Color", SkillUpgradeButtonBehaviour.SELECTED_COLOR);
 				Material material = this.frame.renderer.material;
 				this.frame.Material = material;
-				Material material2 = material;
-				this.panelEdge.Material = material2;
-				this.panelMiddle.Material = material2;
+				this.panelEdge.Material = material;
+				this.panelMiddle.Material = material;
 			}
 			else
 			{
 				Material material = this.material;
 				this.frame.Material = material;
-				Material material2 = material;
-				this.panelEdge.Material = material2;
-				this.panelMiddle.Material = material2;
+				this.panelEdge.Material = material;
+				this.panelMiddle.Material = material;
 			}
 		}
 	}
@@ -112,10 +110,10 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.setupBack("images/gradients", this.skill.Src, this.BACK_POS);
 		this.back.renderer.material.SetFloat("_Cutoff", 1f);
 		this.setupFrame();
-		this.setupCollider((float)this.button_width / 2f + this.panel_width, (float)this.button_height, 10f, (this.panel_width - (float)this.button_width / 2f) / 2f);
-		float num;
-		float num2;
-		this.tuneUpSize(out num, out num2);
+		this.setupCollider(this.button_width / 2f + this.panel_width, this.button_height, 10f, (this.panel_width - this.button_width / 2f) / 2f);
+		float widthScale;
+		float heightScale;
+		this.tuneUpSize(out widthScale, out heightScale);
 	}
 
 	protected void setupCollider(float inWidth, float inHeight, float inDepth, float inCenter)
@@ -128,14 +126,14 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 	private void setupPanel()
 	{
 		BitmapAtlas bitmapAtlas = BitmapAtlases.Instance.Get("images/main");
-		Rect frame = bitmapAtlas.GetFrame("images/buttons/skills/middle");
-		this.panelMiddle.Initialize(frame, 1f, 1f);
+		Rect middleFrame = bitmapAtlas.GetFrame("images/buttons/skills/middle");
+		this.panelMiddle.Initialize(middleFrame, 1f, 1f);
 		this.panelMiddle.SetCenterPoint(new Vector2(0f, 0.5f));
 		this.panelMiddle.transform.localPosition = this.PANEL_POS;
-		Rect rect = this.setTexture(this.panelEdge, "images/main", "images/buttons/skills/edge", this.EDGE_POS + Vector3.right * frame.width);
+		Rect edgeFrame = this.setTexture(this.panelEdge, "images/main", "images/buttons/skills/edge", this.EDGE_POS + Vector3.right * middleFrame.width);
 		this.panelEdge.SetCenterPoint(new Vector2(0f, 0.5f));
-		this.panel_width = frame.width + rect.width;
-		this.panel_height = rect.height;
+		this.panel_width = middleFrame.width + edgeFrame.width;
+		this.panel_height = edgeFrame.height;
 	}
 
 	private void setupFrame()
