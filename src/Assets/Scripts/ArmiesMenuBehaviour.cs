@@ -44,12 +44,12 @@ public class ArmiesMenuBehaviour : MenuBehaviour
 		float stepY = (h - headerTopPosition - menuBottomPosition) / 2;
 		foreach (ArmyInfo info in armies) {
 			float x = left_padding + stepX * (i + 0.5f);
-			ArmyInfo par = info.Clone ();
+			ArmyInfo army = info.Clone ();
 			GameObject btn = Instantiate (armyButtonPrefab) as GameObject;
 			btn.transform.position = Camera.mainCamera.ViewportToWorldPoint (new Vector3 ((x + stepX / 2) / Screen.width, 1 - (headerTopPosition + stepY) / h, Camera.mainCamera.near + 10));
 			ArmyButtonBehaviour ctrl = btn.GetComponent<ArmyButtonBehaviour> ();
-			ctrl.Enabled = Cache.Instance.IsArmyEnabled (par.Army);
-			ctrl.Initialize (par, onArmySelected);
+			ctrl.Enabled = Cache.Instance.IsArmyEnabled (army.Army);
+			ctrl.Initialize (army, onArmySelected);
 			buttons[i++] = btn;
 		}
 	}

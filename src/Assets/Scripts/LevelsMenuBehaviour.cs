@@ -69,25 +69,25 @@ public class LevelsMenuBehaviour : MenuBehaviour
 		Rank[] levelsRanks = Cache.Instance.GetLevelRanks (PlayerInfo.Instance.CurrentArmy.Army);
 		
 		int rows = levels.Length / COLS;
-		int diff = rows * COLS;
-		int RANKS_COUNT = levelsRanks.Length;
+		int fullRowsCount = rows * COLS;
+		int ranksCount = levelsRanks.Length;
 		foreach (Level info in levels) {
 			int cols = COLS;
-			int ii = i;
-			if (i >= diff) {
-				cols = levels.Length - diff;
-				ii = i - diff;
+			int gridIndex = i;
+			if (i >= fullRowsCount) {
+				cols = levels.Length - fullRowsCount;
+				gridIndex = i - fullRowsCount;
 			}
 			float stepX = w * (1 - left_padding - right_padding) / (cols + 1);
-			float x = w * left_padding + stepX * (ii % cols + 0.5f);
+			float x = w * left_padding + stepX * (gridIndex % cols + 0.5f);
 			float y = headerTopPosition + stepY * (i / COLS);
-			Level par = (Level)info.Clone ();
-			bool ok = i < RANKS_COUNT || i == RANKS_COUNT && (RANKS_COUNT == 0 || levelsRanks [i - 1] != Rank.None);
+			Level level = (Level)info.Clone ();
+			bool isEnabled = i < ranksCount || i == ranksCount && (ranksCount == 0 || levelsRanks [i - 1] != Rank.None);
 			GameObject btn = Instantiate (levelButtonPrefab) as GameObject;
 			btn.transform.position = Camera.mainCamera.ViewportToWorldPoint (new Vector3 ((x + stepX / 2) / Screen.width, 1 - (y + stepY) / h, Camera.mainCamera.near + 10));
 			LevelButtonBehaviour ctrl = btn.GetComponent<LevelButtonBehaviour> ();
-			ctrl.Enabled = ok;
-			ctrl.Initialize (par, i < levelsRanks.Length ? levelsRanks [i] : Rank.None, onLevelSelected);
+			ctrl.Enabled = isEnabled;
+			ctrl.Initialize (level, i < levelsRanks.Length ? levelsRanks [i] : Rank.None, onLevelSelected);
 			buttons [i++] = btn;
 		}
 	}
