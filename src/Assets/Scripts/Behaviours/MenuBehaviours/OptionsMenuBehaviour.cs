@@ -79,20 +79,20 @@ public class OptionsMenuBehaviour : MenuBehaviour
         float sceneWidth = Screen.width;
         float sceneHeight = Screen.height;
         float scale = sceneHeight / SCREEN_HEIGHT;
-        float hMargin = sceneWidth * this.menuButtons.LeftPadding;
-        float vMargin = sceneWidth * this.menuButtons.RightPadding;
+        float leftMargin = sceneWidth * this.menuButtons.LeftPadding;
+        float rightMargin = sceneWidth * this.menuButtons.RightPadding;
         float headerOffsetY = (int)((50 + this.header.renderer.bounds.size.y) * scale);
         float btnsOffsetY = (int)(sceneHeight * (1 - this.menuButtons.TopPadding) * scale);
-        float buttonWidth = (Screen.width - hMargin - vMargin) / 3;
+        float buttonWidth = (Screen.width - leftMargin - rightMargin) / 3;
         float buttonHeight = (sceneHeight - headerOffsetY - btnsOffsetY) / 3;
 
         LanguageButtonBehaviour defaultButton = null;
 
         foreach (var info in infos)
         {
-            var hMarginValue = hMargin + buttonWidth * (index % 2 + 0.5f);
+            var x = leftMargin + buttonWidth * (index % 2 + 0.5f);
             var button = Instantiate(this.buttonPrefab) as GameObject;
-            button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((hMarginValue + buttonWidth / 2) / Screen.width, 
+            button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((x + buttonWidth / 2) / Screen.width, 
                                                                          1 - (headerOffsetY + buttonHeight * (1 + index / 2)) / sceneHeight,
                                                                          Camera.mainCamera.near + 10));
             var buttonBehaviour = button.GetComponent<LanguageButtonBehaviour>();

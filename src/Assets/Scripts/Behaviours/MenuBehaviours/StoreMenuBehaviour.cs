@@ -104,7 +104,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     {
         this.disposeButtons();
 
-        string[] inViewSources = new string[] 
+        string[] viewSources = new string[] 
         { 
             "images/billing/small_pack", 
             "images/billing/medium_pack", 
@@ -122,12 +122,12 @@ public class StoreMenuBehaviour : MenuBehaviour
 
         float sceneWidth = Screen.width;
         float sceneHeight = Screen.height;
-        float hMargin = sceneWidth * this.menuButtons.LeftPadding;
-        float vMargin = sceneWidth * this.menuButtons.RightPadding;
+        float leftMargin = sceneWidth * this.menuButtons.LeftPadding;
+        float rightMargin = sceneWidth * this.menuButtons.RightPadding;
         float headerOffsetY = 0;
         float btnsOffsetY = (int)(sceneHeight * (1 - this.menuButtons.TopPadding) * this.scale * 0.5f);
 
-        float buttonWidth = (Screen.width - hMargin - vMargin) / (InAppBilling.Skus.Length + (AdsManager.Enabled ? 1 : 0));
+        float buttonWidth = (Screen.width - leftMargin - rightMargin) / (InAppBilling.Skus.Length + (AdsManager.Enabled ? 1 : 0));
         float buttonHeight = (sceneHeight - headerOffsetY - btnsOffsetY) / 2;
 
         var buttonList = new List<GameObject>();
@@ -136,9 +136,9 @@ public class StoreMenuBehaviour : MenuBehaviour
         {
             if (InAppBilling.Skus[i].SkuKey != "ads_0ff" || AdsManager.Enabled)
             {
-                var button = addButton(inViewSources[i], labelOffsetYs[i], this.onButtonClicked);
-                var hMarginValue = hMargin + buttonWidth * (i + 0.5f);
-                button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((hMarginValue + buttonWidth / 2) / Screen.width, 
+                var button = addButton(viewSources[i], labelOffsetYs[i], this.onButtonClicked);
+                var x = leftMargin + buttonWidth * (i + 0.5f);
+                button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((x + buttonWidth / 2) / Screen.width, 
                                                                          1 - (headerOffsetY + buttonHeight) / sceneHeight,
                                                                          Camera.mainCamera.near + 10));
                 button.transform.localScale = new Vector3(scale, scale, 1);
