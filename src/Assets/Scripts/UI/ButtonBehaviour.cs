@@ -83,11 +83,11 @@ public abstract class ButtonBehaviour : MonoBehaviour
 	/// Fits the button to the screen: scales it by the smaller of the screen's ratios to the 1280x800 scene,
 	/// the horizontal and the vertical one, which it gives.
 	/// </summary>
-	protected void tuneUpSize(out float inWidthScale, out float inHeightScale)
+	protected void tuneUpSize(out float outWidthScale, out float outHeightScale)
 	{
-		inWidthScale = Screen.width / SCENE_WIDTH;
-		inHeightScale = Screen.height / SCENE_HEIGHT;
-		float scale = Mathf.Min(inWidthScale, inHeightScale);
+		outWidthScale = Screen.width / SCENE_WIDTH;
+		outHeightScale = Screen.height / SCENE_HEIGHT;
+		float scale = Mathf.Min(outWidthScale, outHeightScale);
 		transform.localScale = new Vector3(scale, scale, 1f);
 	}
 

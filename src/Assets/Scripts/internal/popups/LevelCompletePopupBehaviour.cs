@@ -114,21 +114,21 @@ internal class LevelCompletePopupBehaviour : PopupBehaviour
 		setupStar(i, out enemyStarSprite);
 	}
 
-	private void setupStar(float inI, out SpriteBehaviour inSprite)
+	private void setupStar(float inRow, out SpriteBehaviour outSprite)
 	{
-		inSprite = setupTexture("Star", xpFrame, Material, Camera.mainCamera.ScreenToWorldPoint(new Vector3(labelLeftEdge, Screen.height - (startPos + scaledStep * inI), Camera.mainCamera.near + (level_xp - inI))));
+		outSprite = setupTexture("Star", xpFrame, Material, Camera.mainCamera.ScreenToWorldPoint(new Vector3(labelLeftEdge, Screen.height - (startPos + scaledStep * inRow), Camera.mainCamera.near + (level_xp - inRow))));
 	}
 
-	private void setupRank(out SpriteBehaviour inSprite)
+	private void setupRank(out SpriteBehaviour outSprite)
 	{
-		inSprite = setupTexture("Rank", rankFrame, MenusMaterial, Camera.mainCamera.ScreenToWorldPoint(new Vector3((Screen.width - labelLeftEdge), Screen.height - startPos, Camera.mainCamera.near + 1)));
+		outSprite = setupTexture("Rank", rankFrame, MenusMaterial, Camera.mainCamera.ScreenToWorldPoint(new Vector3((Screen.width - labelLeftEdge), Screen.height - startPos, Camera.mainCamera.near + 1)));
 	}
 
 	private SpriteBehaviour setupTexture(string inName, Rect inFrame, Material inMaterial, Vector3 inPosition)
 	{
-		GameObject obj = new GameObject(inName);
-		obj.AddComponent<AudioSource>();
-		SpriteBehaviour behaviour = obj.AddComponent<SpriteBehaviour>();
+		GameObject spriteObject = new GameObject(inName);
+		spriteObject.AddComponent<AudioSource>();
+		SpriteBehaviour behaviour = spriteObject.AddComponent<SpriteBehaviour>();
 		behaviour.renderer.receiveShadows = behaviour.renderer.castShadows = false;
 		behaviour.Material = inMaterial;
 		behaviour.renderer.enabled = false;
@@ -136,7 +136,7 @@ internal class LevelCompletePopupBehaviour : PopupBehaviour
 		behaviour.transform.parent = Camera.mainCamera.transform;
 		behaviour.transform.position = inPosition;
 		starScaleStep = INIT_SCALE_STEP;
-		Sounds.Play(Sounds.Sound.WhooshHit, obj.audio);
+		Sounds.Play(Sounds.Sound.WhooshHit, spriteObject.audio);
 		return behaviour;
 	}
 
@@ -196,36 +196,36 @@ internal class LevelCompletePopupBehaviour : PopupBehaviour
 
 	private void animateRank(SpriteBehaviour inSprite, Rect inFrame, ref bool inReadyFlag)
 	{
-		float view = 1;
+		float endScale = 1;
 		inSprite.renderer.enabled = true;
 		float scale = inSprite.Scale.x;
-		if (scale > view) {
+		if (scale > endScale) {
 			scale -= starScaleStep;
 			inSprite.Initialize(inFrame, scale, scale);
 			starScaleStep *= SCALE_MULTIPLIER;
 		} else {
-			inSprite.Initialize(inFrame, view, view);
+			inSprite.Initialize(inFrame, endScale, endScale);
 			inReadyFlag = true;
 		}
 	}
 
-	private void animateStar(SpriteBehaviour inStarSprite, out SpriteBehaviour inNextStarSprite, float inNextI, ref bool inReadyFlag)
+	private void animateStar(SpriteBehaviour inStarSprite, out SpriteBehaviour outNextStarSprite, float inNextRow, ref bool inReadyFlag)
 	{
-		float view = 0.3f;
+		float endScale = 0.3f;
 		inStarSprite.renderer.enabled = true;
 		float scale = inStarSprite.Scale.x;
-		if (scale > view) {
+		if (scale > endScale) {
 			scale -= starScaleStep;
 			inStarSprite.Initialize(xpFrame, scale, scale);
 			starScaleStep *= SCALE_MULTIPLIER;
-			inNextStarSprite = null;
+			outNextStarSprite = null;
 		} else {
 			inStarSprite.Initialize(finalXPFrame, 1, 1);
 			inReadyFlag = true;
-			if (inNextI != -1) {
-				setupStar(inNextI, out inNextStarSprite);
+			if (inNextRow != -1) {
+				setupStar(inNextRow, out outNextStarSprite);
 			} else {
-				setupRank(out inNextStarSprite);
+				setupRank(out outNextStarSprite);
 			}
 		}
 	}

@@ -40,13 +40,13 @@ internal class PopupBehaviour : MonoBehaviour
 		scale = Screen.height / SCREEN_HEIGHT;
 		BitmapAtlas atlas = BitmapAtlases.Instance.Get("images/main");
 		Rect frame = atlas.GetFrame("images/popup_back");
-		GameObject obj = new GameObject("Shelter");
-		SpriteBehaviour s = obj.AddComponent<SpriteBehaviour>();
-		s.renderer.castShadows = s.renderer.receiveShadows = false;
-		s.Material = Material;
-		s.Initialize(frame, 1330 / frame.width, 850 / frame.height);	
-		obj.transform.parent = this.transform;
-		obj.transform.localPosition = Vector3.zero;
+		GameObject shelter = new GameObject("Shelter");
+		SpriteBehaviour sprite = shelter.AddComponent<SpriteBehaviour>();
+		sprite.renderer.castShadows = sprite.renderer.receiveShadows = false;
+		sprite.Material = Material;
+		sprite.Initialize(frame, 1330 / frame.width, 850 / frame.height);	
+		shelter.transform.parent = this.transform;
+		shelter.transform.localPosition = Vector3.zero;
 		setupOther();
 	}
 
