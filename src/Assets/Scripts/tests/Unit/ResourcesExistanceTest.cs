@@ -37,11 +37,11 @@ public class ResourceExistanceTest : ITest
         {
             if (field.FieldType == typeof(String))
             {
-                string property = (field as FieldInfo).GetValue(null).ToString();
-                if (property != "images/buttons/mainscene/pause" && property != "images/mainscene/timer" &&
-                        property != "images/buttons/mainscene/sound_on" && property != "images/buttons/mainscene/sound_off" &&
-                        property != "images/mainscene/footer")
-                    checkResourceExistance(property);
+                string src = (field as FieldInfo).GetValue(null).ToString();
+                if (src != "images/buttons/mainscene/pause" && src != "images/mainscene/timer" &&
+                        src != "images/buttons/mainscene/sound_on" && src != "images/buttons/mainscene/sound_off" &&
+                        src != "images/mainscene/footer")
+                    checkResourceExistance(src);
             }
         }
 
