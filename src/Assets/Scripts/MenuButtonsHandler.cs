@@ -186,8 +186,7 @@ public class MenuButtonsHandler
 				float button_y = top_padding * screen_height + buttons_step.y * (i / columns + 0.5f);	
 				if (button_textes != null && i < button_textes.Length) {						
 					button_textes [i].material.color = button == selectedButton ? Color.yellow : Color.white;
-					string label = button.Content.text;
-					button_textes [i].text = label;			
+					button_textes [i].text = button.Content.text;			
 					button_textes [i].transform.position = new Vector2 ((button_x + image_area_width + button_width / 2)/ Screen.width, 1 - (button_y + button_height / 2) / Screen.height);										
 				}
 				GUI.enabled = button.Enabled;

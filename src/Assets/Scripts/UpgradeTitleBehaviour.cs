@@ -25,7 +25,7 @@ class UpgradeTitleBehaviour : MonoBehaviour
 	private void Start()
 	{
         transform.position = Camera.mainCamera.ScreenToWorldPoint(
-			new Vector3((float)Screen.width * BUDGET_VALUE_DEVIDER, Screen.height - BUDGET_LABEL_TOP, 1f));
+			new Vector3(Screen.width * BUDGET_VALUE_DEVIDER, Screen.height - BUDGET_LABEL_TOP, 1f));
 
 		this.labelText.text = Localizer.Localize("Current stars:");
         this.labelText.transform.position = new Vector3(BUDGET_VALUE_DEVIDER, 1f - BUDGET_LABEL_TOP / Screen.height, 0f);

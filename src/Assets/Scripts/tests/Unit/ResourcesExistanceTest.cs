@@ -37,7 +37,7 @@ public class ResourceExistanceTest : ITest
         {
             if (field.FieldType == typeof(String))
             {
-                string src = (field as FieldInfo).GetValue(null).ToString();
+                string src = field.GetValue(null).ToString();
                 if (src != "images/buttons/mainscene/pause" && src != "images/mainscene/timer" &&
                         src != "images/buttons/mainscene/sound_on" && src != "images/buttons/mainscene/sound_off" &&
                         src != "images/mainscene/footer")
