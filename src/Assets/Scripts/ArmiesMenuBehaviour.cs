@@ -38,7 +38,7 @@ public class ArmiesMenuBehaviour : MenuBehaviour
 		float scale_k = h / SCREEN_HEIGHT;		
 		float left_padding = w * menuButtons.LeftPadding;
 		float right_padding = w * menuButtons.RightPadding;
-		float headerTopPosition = (int)((50f + header.renderer.bounds.size.y) * scale_k * 0.5f);
+		float headerTopPosition = (int)((HEADER_TOP + header.renderer.bounds.size.y) * scale_k * 0.5f);
 		float menuBottomPosition = (int)(h * (1 - menuButtons.TopPadding) * scale_k * 0.5f);
 		float stepX = (Screen.width - left_padding - right_padding) / (armies.Length + 1);
 		float stepY = (h - headerTopPosition - menuBottomPosition) / 2;

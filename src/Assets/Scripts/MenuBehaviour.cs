@@ -13,7 +13,7 @@ public class MenuBehaviour : MonoBehaviour
 	/// <summary>
 	/// The header's top edge under the screen's top in scene pixels.
 	/// </summary>
-	private const float HEADER_TOP = 50f;
+	protected const float HEADER_TOP = 50f;
 
 	#region Fields
 

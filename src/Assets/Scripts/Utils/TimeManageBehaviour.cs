@@ -44,7 +44,7 @@ public class TimeManageBehaviour : MonoBehaviour
 		}
 		else if (TimeManager.Instance.IsSpeedUp)
 		{
-			if (Time.timeScale < 2)
+			if (Time.timeScale < MAX_TIME_SCALE)
 				Time.timeScale += CHANGE_PER_FRAME;
 		}
 		else

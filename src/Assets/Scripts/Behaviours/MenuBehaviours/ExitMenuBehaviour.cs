@@ -48,7 +48,7 @@ public class ExitMenuBehaviour : MenuBehaviour
 
     void OnGUI()
     {
-        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, 500, 50),
+        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, LABEL_WIDTH, 50),
                             new GUIContent(Localizer.Localize("ConfirmExit")), skin.label);
         this.drawMenuButtons();
     }

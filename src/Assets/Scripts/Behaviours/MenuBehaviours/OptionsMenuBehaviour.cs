@@ -81,7 +81,7 @@ public class OptionsMenuBehaviour : MenuBehaviour
         float scale = sceneHeight / SCREEN_HEIGHT;
         float leftMargin = sceneWidth * this.menuButtons.LeftPadding;
         float rightMargin = sceneWidth * this.menuButtons.RightPadding;
-        float headerOffsetY = (int)((50 + this.header.renderer.bounds.size.y) * scale);
+        float headerOffsetY = (int)((HEADER_TOP + this.header.renderer.bounds.size.y) * scale);
         float btnsOffsetY = (int)(sceneHeight * (1 - this.menuButtons.TopPadding) * scale);
         float buttonWidth = (Screen.width - leftMargin - rightMargin) / 3;
         float buttonHeight = (sceneHeight - headerOffsetY - btnsOffsetY) / 3;

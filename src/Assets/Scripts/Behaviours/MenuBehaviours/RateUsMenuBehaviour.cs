@@ -76,7 +76,7 @@ class RateUsMenuBehaviour : MenuBehaviour
 
     void OnGUI()
     {
-        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, 500, 50),
+        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, LABEL_WIDTH, 50),
                             new GUIContent(Localizer.Localize("RateUsMessage")), skin.label);
 
         this.drawMenuButtons();

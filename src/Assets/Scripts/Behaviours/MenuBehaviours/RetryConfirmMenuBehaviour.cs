@@ -50,7 +50,7 @@ public class RetryConfirmMenuBehaviour : MenuBehaviour
 
     void OnGUI()
     {
-        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, 500, 50),
+        GUI.Label(new Rect((Screen.width - LABEL_WIDTH) / 2, 250 * scale, LABEL_WIDTH, 50),
                             new GUIContent(Localizer.Localize("ConfirmRetry")), skin.label);
         this.drawMenuButtons();
     }
