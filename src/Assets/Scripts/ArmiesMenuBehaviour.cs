@@ -7,7 +7,7 @@ using Bravelio.Entities.Sounds;
 
 public class ArmiesMenuBehaviour : MenuBehaviour 
 {
-	private const float BUTTONS_GROUP_DEVIDER = 0.75f;
+	private const float BUTTONS_GROUP_DIVIDER = 0.75f;
 	[SerializeField] private GameObject armyButtonPrefab; 
 	
 	private GameObject[] buttons;
@@ -15,7 +15,7 @@ public class ArmiesMenuBehaviour : MenuBehaviour
 	protected override void initializeButtons ()
 	{
 		base.initializeButtons ();		
-		menuButtons.TopPadding = BUTTONS_GROUP_DEVIDER;
+		menuButtons.TopPadding = BUTTONS_GROUP_DIVIDER;
 		menuButtons.Initialize (new MenuButtonViewHandler[]{
 			new MenuButtonViewHandler ("Back", onBackClicked),
 		});

@@ -10,7 +10,7 @@ public class LevelsMenuBehaviour : MenuBehaviour
 {
 	private const float MENU_BUTTONS_PADDING = -0.28f;
 	private const float LEVEL_BUTTONS_PADDING = 0.01f;
-	private const float BUTTONS_GROUP_DEVIDER = 0.8f;
+	private const float BUTTONS_GROUP_DIVIDER = 0.8f;
 	private const int COLS = 5;
 	[SerializeField] private GameObject levelButtonPrefab; 
 	
@@ -40,7 +40,7 @@ public class LevelsMenuBehaviour : MenuBehaviour
 	protected override void initializeButtons ()
 	{
 		base.initializeButtons ();
-		menuButtons.TopPadding = BUTTONS_GROUP_DEVIDER;
+		menuButtons.TopPadding = BUTTONS_GROUP_DIVIDER;
 		menuButtons.LeftPadding = MENU_BUTTONS_PADDING;
 		menuButtons.RightPadding = MENU_BUTTONS_PADDING;
 		menuButtons.Initialize (new MenuButtonViewHandler[]{

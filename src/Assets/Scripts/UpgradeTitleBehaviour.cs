@@ -6,7 +6,7 @@ class UpgradeTitleBehaviour : MonoBehaviour
 {
     private const float SCENE_WIDTH = 1280f;
     public const float BUDGET_LABEL_TOP = 80f;
-    public const float BUDGET_VALUE_DEVIDER = .55f;
+    public const float BUDGET_VALUE_DIVIDER = .55f;
 
     #region Fields
 
@@ -25,10 +25,10 @@ class UpgradeTitleBehaviour : MonoBehaviour
 	private void Start()
 	{
         transform.position = Camera.mainCamera.ScreenToWorldPoint(
-			new Vector3(Screen.width * BUDGET_VALUE_DEVIDER, Screen.height - BUDGET_LABEL_TOP, 1f));
+			new Vector3(Screen.width * BUDGET_VALUE_DIVIDER, Screen.height - BUDGET_LABEL_TOP, 1f));
 
 		this.labelText.text = Localizer.Localize("Current stars:");
-        this.labelText.transform.position = new Vector3(BUDGET_VALUE_DEVIDER, 1f - BUDGET_LABEL_TOP / Screen.height, 0f);
+        this.labelText.transform.position = new Vector3(BUDGET_VALUE_DIVIDER, 1f - BUDGET_LABEL_TOP / Screen.height, 0f);
 
 		// Star
 		var starHolder = BitmapAtlases.Instance.Get("images/main");
@@ -42,7 +42,7 @@ class UpgradeTitleBehaviour : MonoBehaviour
         star.transform.localPosition = Vector3.up * starPaddingX;
 
         balanceText.transform.position = new Vector3(
-            BUDGET_VALUE_DEVIDER + (starFrame.width / Screen.width),
+            BUDGET_VALUE_DIVIDER + (starFrame.width / Screen.width),
             1f - BUDGET_LABEL_TOP / Screen.height, 0f);
     }
 

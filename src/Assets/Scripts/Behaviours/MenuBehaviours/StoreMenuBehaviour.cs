@@ -14,7 +14,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     private const int SMALLPACK_LABEL_OFFSET_Y = 5;
     private const int MEDPACK_LABEL_OFFSET_Y = 20;
     private const int BIGPACK_LABEL_OFFSET_Y = 5;
-    private const float BUTTONS_DEVIDER = 0.7f;
+    private const float BUTTONS_DIVIDER = 0.7f;
 
     [SerializeField]
     private GameObject storeButtonPrefab = null;
@@ -46,7 +46,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     {
         base.initializeButtons();
 
-        this.menuButtons.TopPadding = BUTTONS_DEVIDER;
+        this.menuButtons.TopPadding = BUTTONS_DIVIDER;
 
         MenuButtonViewHandler[] buttons = null;
 
@@ -67,7 +67,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 
     private void addIABListeners()
     {
-        OpenIABEventManager.purchaseSucceededEvent += this.onPurchaseSucceded;
+        OpenIABEventManager.purchaseSucceededEvent += this.onPurchaseSucceeded;
         OpenIABEventManager.consumePurchaseSucceededEvent += this.onConsumePurchaseSucceeded;
 
         OpenIABEventManager.purchaseFailedEvent += this.onIABActionFailed;
@@ -76,7 +76,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 
     private void removeIABListeners()
     {
-        OpenIABEventManager.purchaseSucceededEvent -= this.onPurchaseSucceded;
+        OpenIABEventManager.purchaseSucceededEvent -= this.onPurchaseSucceeded;
         OpenIABEventManager.consumePurchaseSucceededEvent -= this.onConsumePurchaseSucceeded;
 
         OpenIABEventManager.purchaseFailedEvent -= this.onIABActionFailed;
@@ -220,7 +220,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 		}
     }
 
-    void onPurchaseSucceded(Purchase inPurchase)
+    void onPurchaseSucceeded(Purchase inPurchase)
     {
         if (inPurchase.Sku == "ads_0ff")
         {

@@ -33,7 +33,7 @@ internal class LevelCompletePopupBehaviour : PopupBehaviour
 	private const float POPUP_LABEL_HEIGHT = 50;
 
 	[SerializeField]
-	private const float BUTTONS_DEVIDER = 3f / 4;
+	private const float BUTTONS_DIVIDER = 3f / 4;
 
 	private LevelStatistics levelStatistics;
 
@@ -190,7 +190,7 @@ internal class LevelCompletePopupBehaviour : PopupBehaviour
 	public override void Initialize(MenuButtonViewHandler[] inButtons, int inColumns) 
 	{
 		base.Initialize(inButtons, inColumns);
-		menuButtons.TopPadding = BUTTONS_DEVIDER;
+		menuButtons.TopPadding = BUTTONS_DIVIDER;
 		menuButtons.LeftPadding = menuButtons.RightPadding = -0.2f;
 	}
 
