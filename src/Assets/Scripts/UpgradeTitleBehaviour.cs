@@ -34,12 +34,12 @@ class UpgradeTitleBehaviour : MonoBehaviour
 		var starHolder = BitmapAtlases.Instance.Get("images/main");
 		var starFrame = starHolder.GetFrame("images/buttons/upgrade/xp");
 
-		var starPaddingX = 5f;
+		var starPaddingY = 5f;
 
         star.SetCenterPoint(new Vector2(0f, 0.5f));
         star.Initialize(starFrame, 1f, 1f);
 
-        star.transform.localPosition = Vector3.up * starPaddingX;
+        star.transform.localPosition = Vector3.up * starPaddingY;
 
         balanceText.transform.position = new Vector3(
             BUDGET_VALUE_DIVIDER + (starFrame.width / Screen.width),
