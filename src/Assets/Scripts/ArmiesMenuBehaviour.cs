@@ -7,7 +7,7 @@ using Bravelio.Entities.Sounds;
 
 public class ArmiesMenuBehaviour : MenuBehaviour 
 {
-	private const float BUTTONS_GROUP_DEVIDER = 0.75f;
+	private const float BUTTONS_GROUP_DIVIDER = 0.75f;
 	[SerializeField] private GameObject armyButtonPrefab; 
 	
 	private GameObject[] buttons;
@@ -15,7 +15,7 @@ public class ArmiesMenuBehaviour : MenuBehaviour
 	protected override void initializeButtons ()
 	{
 		base.initializeButtons ();		
-		menuButtons.TopPadding = BUTTONS_GROUP_DEVIDER;
+		menuButtons.TopPadding = BUTTONS_GROUP_DIVIDER;
 		menuButtons.Initialize (new MenuButtonViewHandler[]{
 			new MenuButtonViewHandler ("Back", onBackClicked),
 		});
@@ -38,18 +38,18 @@ public class ArmiesMenuBehaviour : MenuBehaviour
 		float scale_k = h / SCREEN_HEIGHT;		
 		float left_padding = w * menuButtons.LeftPadding;
 		float right_padding = w * menuButtons.RightPadding;
-		float headerTopPosition = (int)((50f + header.renderer.bounds.size.y) * scale_k * 0.5f);
+		float headerTopPosition = (int)((HEADER_TOP + header.renderer.bounds.size.y) * scale_k * 0.5f);
 		float menuBottomPosition = (int)(h * (1 - menuButtons.TopPadding) * scale_k * 0.5f);
 		float stepX = (Screen.width - left_padding - right_padding) / (armies.Length + 1);
 		float stepY = (h - headerTopPosition - menuBottomPosition) / 2;
 		foreach (ArmyInfo info in armies) {
 			float x = left_padding + stepX * (i + 0.5f);
-			ArmyInfo par = info.Clone ();
+			ArmyInfo army = info.Clone ();
 			GameObject btn = Instantiate (armyButtonPrefab) as GameObject;
 			btn.transform.position = Camera.mainCamera.ViewportToWorldPoint (new Vector3 ((x + stepX / 2) / Screen.width, 1 - (headerTopPosition + stepY) / h, Camera.mainCamera.near + 10));
 			ArmyButtonBehaviour ctrl = btn.GetComponent<ArmyButtonBehaviour> ();
-			ctrl.Enabled = Cache.Instance.IsArmyEnabled (par.Army);
-			ctrl.Initialize (par, onArmySelected);
+			ctrl.Enabled = Cache.Instance.IsArmyEnabled (army.Army);
+			ctrl.Initialize (army, onArmySelected);
 			buttons[i++] = btn;
 		}
 	}

@@ -14,7 +14,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     private const int SMALLPACK_LABEL_OFFSET_Y = 5;
     private const int MEDPACK_LABEL_OFFSET_Y = 20;
     private const int BIGPACK_LABEL_OFFSET_Y = 5;
-    private const float BUTTONS_DEVIDER = 0.7f;
+    private const float BUTTONS_DIVIDER = 0.7f;
 
     [SerializeField]
     private GameObject storeButtonPrefab = null;
@@ -46,7 +46,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     {
         base.initializeButtons();
 
-        this.menuButtons.TopPadding = BUTTONS_DEVIDER;
+        this.menuButtons.TopPadding = BUTTONS_DIVIDER;
 
         MenuButtonViewHandler[] buttons = null;
 
@@ -67,7 +67,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 
     private void addIABListeners()
     {
-        OpenIABEventManager.purchaseSucceededEvent += this.onPurchaseSucceded;
+        OpenIABEventManager.purchaseSucceededEvent += this.onPurchaseSucceeded;
         OpenIABEventManager.consumePurchaseSucceededEvent += this.onConsumePurchaseSucceeded;
 
         OpenIABEventManager.purchaseFailedEvent += this.onIABActionFailed;
@@ -76,7 +76,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 
     private void removeIABListeners()
     {
-        OpenIABEventManager.purchaseSucceededEvent -= this.onPurchaseSucceded;
+        OpenIABEventManager.purchaseSucceededEvent -= this.onPurchaseSucceeded;
         OpenIABEventManager.consumePurchaseSucceededEvent -= this.onConsumePurchaseSucceeded;
 
         OpenIABEventManager.purchaseFailedEvent -= this.onIABActionFailed;
@@ -104,7 +104,7 @@ public class StoreMenuBehaviour : MenuBehaviour
     {
         this.disposeButtons();
 
-        string[] inViewSources = new string[] 
+        string[] viewSources = new string[] 
         { 
             "images/billing/small_pack", 
             "images/billing/medium_pack", 
@@ -122,12 +122,12 @@ public class StoreMenuBehaviour : MenuBehaviour
 
         float sceneWidth = Screen.width;
         float sceneHeight = Screen.height;
-        float hMargin = sceneWidth * this.menuButtons.LeftPadding;
-        float vMargin = sceneWidth * this.menuButtons.RightPadding;
+        float leftMargin = sceneWidth * this.menuButtons.LeftPadding;
+        float rightMargin = sceneWidth * this.menuButtons.RightPadding;
         float headerOffsetY = 0;
         float btnsOffsetY = (int)(sceneHeight * (1 - this.menuButtons.TopPadding) * this.scale * 0.5f);
 
-        float buttonWidth = (Screen.width - hMargin - vMargin) / (InAppBilling.Skus.Length + (AdsManager.Enabled ? 1 : 0));
+        float buttonWidth = (Screen.width - leftMargin - rightMargin) / (InAppBilling.Skus.Length + (AdsManager.Enabled ? 1 : 0));
         float buttonHeight = (sceneHeight - headerOffsetY - btnsOffsetY) / 2;
 
         var buttonList = new List<GameObject>();
@@ -136,9 +136,9 @@ public class StoreMenuBehaviour : MenuBehaviour
         {
             if (InAppBilling.Skus[i].SkuKey != "ads_0ff" || AdsManager.Enabled)
             {
-                var button = addButton(inViewSources[i], labelOffsetYs[i], this.onButtonClicked);
-                var hMarginValue = hMargin + buttonWidth * (i + 0.5f);
-                button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((hMarginValue + buttonWidth / 2) / Screen.width, 
+                var button = addButton(viewSources[i], labelOffsetYs[i], this.onButtonClicked);
+                var x = leftMargin + buttonWidth * (i + 0.5f);
+                button.transform.position = Camera.mainCamera.ViewportToWorldPoint(new Vector3((x + buttonWidth / 2) / Screen.width, 
                                                                          1 - (headerOffsetY + buttonHeight) / sceneHeight,
                                                                          Camera.mainCamera.near + 10));
                 button.transform.localScale = new Vector3(scale, scale, 1);
@@ -220,7 +220,7 @@ public class StoreMenuBehaviour : MenuBehaviour
 		}
     }
 
-    void onPurchaseSucceded(Purchase inPurchase)
+    void onPurchaseSucceeded(Purchase inPurchase)
     {
         if (inPurchase.Sku == "ads_0ff")
         {
