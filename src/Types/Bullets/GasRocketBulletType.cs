@@ -37,10 +37,10 @@ namespace Bravelio.Types.Bullets
 
 		public override Vector3 GetBulletVelocity(Vector3 inDirection, Vector3 inRelativeEnemyVelocity)
 		{
-			float num = Mathf.Abs(inDirection.x);
-			float num2 = num / Mathf.Sqrt(2f * Mathf.Abs(inDirection.y) / Physics.gravity.magnitude);
-			float num3 = ((!(inDirection.x > 0f)) ? (-1) : 1);
-			return new Vector3(num3, 0f, inDirection.z / num) * num2;
+			float distanceX = Mathf.Abs(inDirection.x);
+			float horizontalSpeed = distanceX / Mathf.Sqrt(2f * Mathf.Abs(inDirection.y) / Physics.gravity.magnitude);
+			float directionSign = ((!(inDirection.x > 0f)) ? (-1) : 1);
+			return new Vector3(directionSign, 0f, inDirection.z / distanceX) * horizontalSpeed;
 		}
 
 		public override bool IsHarming(Unit inUnit)

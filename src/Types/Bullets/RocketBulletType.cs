@@ -29,14 +29,14 @@ namespace Bravelio.Types.Bullets
 
 		public override Vector3 GetBulletVelocity(Vector3 inDirection, Vector3 inRelativeEnemyVelocity)
 		{
-			float num = Mathf.Abs(inRelativeEnemyVelocity.x);
-			float num2 = Mathf.Abs(inDirection.x);
-			float num3 = Mathf.Sin(bulletInfo.Angle);
-			float num4 = Mathf.Sin(2f * bulletInfo.Angle);
-			float num5 = num * num3 * (num * num3) + num4 * num2 * Physics.gravity.magnitude;
-			float num6 = (0f - num * num3 + Mathf.Sqrt(num5)) / num4;
-			float num7 = ((!(inDirection.x > 0f)) ? (-1) : 1);
-			return new Vector3(num7 * Mathf.Cos(bulletInfo.Angle), Mathf.Sin(bulletInfo.Angle), inDirection.z * Mathf.Cos(bulletInfo.Angle) / num2) * num6;
+			float enemySpeedX = Mathf.Abs(inRelativeEnemyVelocity.x);
+			float distanceX = Mathf.Abs(inDirection.x);
+			float sinAngle = Mathf.Sin(bulletInfo.Angle);
+			float sinDoubleAngle = Mathf.Sin(2f * bulletInfo.Angle);
+			float discriminant = enemySpeedX * sinAngle * (enemySpeedX * sinAngle) + sinDoubleAngle * distanceX * Physics.gravity.magnitude;
+			float speed = (0f - enemySpeedX * sinAngle + Mathf.Sqrt(discriminant)) / sinDoubleAngle;
+			float directionSign = ((!(inDirection.x > 0f)) ? (-1) : 1);
+			return new Vector3(directionSign * Mathf.Cos(bulletInfo.Angle), Mathf.Sin(bulletInfo.Angle), inDirection.z * Mathf.Cos(bulletInfo.Angle) / distanceX) * speed;
 		}
 
 		public override bool IsAngleProperForAttack(float inAngle)

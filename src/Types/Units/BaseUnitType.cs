@@ -38,23 +38,23 @@ namespace Bravelio.Types.Units
 
 		public override Vector3 GetInitialPosition(Ray inRay, float inWidth, float inColliderCenterPosition)
 		{
-			bool flag = true;
-			float num = float.MaxValue;
-			for (float num2 = 0f; num2 < 3f; num2 += 1f)
+			bool isOnFront = true;
+			float lowestY = float.MaxValue;
+			for (float rayIndex = 0f; rayIndex < 3f; rayIndex += 1f)
 			{
-				Ray ray = new Ray(inRay.origin + new Vector3(inWidth * (num2 / 2f - 0.5f), 0f, 0f), Vector3.down);
+				Ray ray = new Ray(inRay.origin + new Vector3(inWidth * (rayIndex / 2f - 0.5f), 0f, 0f), Vector3.down);
 				RaycastHit hitInfo;
-				flag &= GameObjectCollection.FrontCollider.Raycast(ray, out hitInfo, 150f);
-				if (!flag)
+				isOnFront &= GameObjectCollection.FrontCollider.Raycast(ray, out hitInfo, 150f);
+				if (!isOnFront)
 				{
 					return inRay.origin;
 				}
-				if (!(hitInfo.point.y >= num))
+				if (!(hitInfo.point.y >= lowestY))
 				{
-					num = hitInfo.point.y;
+					lowestY = hitInfo.point.y;
 				}
 			}
-			return new Vector3(inRay.origin.x, num + inColliderCenterPosition, inRay.origin.z);
+			return new Vector3(inRay.origin.x, lowestY + inColliderCenterPosition, inRay.origin.z);
 		}
 
 		public override Quaternion GetInitialRotation(Ray inRay)
