@@ -352,16 +352,16 @@ namespace Bravelio.Entities.Armies
         }
         void onBlockerParsed(XmlNode inNode)
         {
-            XmlAttribute _id = inNode.Attributes["id"];
-            BlockerInfo _bInfo = Blockers.Blockers.GetBlocker((Blocker)(int.Parse(_id.Value)));
+            XmlAttribute _attr = inNode.Attributes["id"];
+            BlockerInfo _bInfo = Blockers.Blockers.GetBlocker((Blocker)(int.Parse(_attr.Value)));
 
             if (_bInfo != null)
             {
-                _id = inNode.Attributes["pos"];
+                _attr = inNode.Attributes["pos"];
                 float _pos = 0;
-                if (_id != null)
+                if (_attr != null)
                 {
-                    float.TryParse(_id.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out _pos);
+                    float.TryParse(_attr.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out _pos);
                 }
 
                 if (blockers.ContainsKey(_bInfo))
@@ -380,14 +380,14 @@ namespace Bravelio.Entities.Armies
         }
         void onDropParsed(XmlNode inNode)
         {
-            XmlAttribute _id = inNode.Attributes["id"];
-            Drop _drop = _id != null ? (Drop)(int.Parse(_id.Value)) : 0;
+            XmlAttribute _attr = inNode.Attributes["id"];
+            Drop _drop = _attr != null ? (Drop)(int.Parse(_attr.Value)) : 0;
 
-            _id = inNode.Attributes["freq"];
-            float _freq = _id != null ? float.Parse(_id.Value, CultureInfo.InvariantCulture) : 0;
+            _attr = inNode.Attributes["freq"];
+            float _freq = _attr != null ? float.Parse(_attr.Value, CultureInfo.InvariantCulture) : 0;
 
-            _id = inNode.Attributes["amount"];
-            int _amount = _id != null ? int.Parse(_id.Value) : 0;
+            _attr = inNode.Attributes["amount"];
+            int _amount = _attr != null ? int.Parse(_attr.Value) : 0;
 
             DropInfo _dInfo = Bravelio.Entities.Drops.Drops.GetDrop(_drop);
             _dInfo = (DropInfo)_dInfo.Clone();
@@ -471,20 +471,20 @@ namespace Bravelio.Entities.Armies
             randomizer = new Random();
             enemy_army = inEnemyArmy;
 
-            XmlAttribute _id = inNode.Attributes["id"];
-            if (_id != null)
+            XmlAttribute _attr = inNode.Attributes["id"];
+            if (_attr != null)
             {
-                id = int.Parse(_id.Value);
+                id = int.Parse(_attr.Value);
             }
-            _id = inNode.Attributes["d"];
-            if (_id != null)
+            _attr = inNode.Attributes["d"];
+            if (_attr != null)
             {
-                duration = int.Parse(_id.Value);
+                duration = int.Parse(_attr.Value);
             }
-            _id = inNode.Attributes["loop"];
-            if (_id != null)
+            _attr = inNode.Attributes["loop"];
+            if (_attr != null)
             {
-                isLooped = bool.Parse(_id.Value);
+                isLooped = bool.Parse(_attr.Value);
             }
 
             units = new Dictionary<UnitInfo, int>();
@@ -553,26 +553,26 @@ namespace Bravelio.Entities.Armies
         void onUnitParsed(XmlNode inNode)
         {
             ArmyInfo _enemy = Armies.GetArmy(enemy_army);
-            XmlAttribute _unitId = inNode.Attributes["id"];
-            UnitInfo _unit = _enemy.GetUnit((Unit)(int.Parse(_unitId.Value)));
+            XmlAttribute _attr = inNode.Attributes["id"];
+            UnitInfo _unit = _enemy.GetUnit((Unit)(int.Parse(_attr.Value)));
 
             if (_unit != null)
             {
                 _unit = (UnitInfo)_unit.Clone();
                 
                 int _upLevel = 0;
-                _unitId = inNode.Attributes["upgrade_id"];
-                if (_unitId != null)
+                _attr = inNode.Attributes["upgrade_id"];
+                if (_attr != null)
                 {
-                    int.TryParse(_unitId.Value, out _upLevel);
+                    int.TryParse(_attr.Value, out _upLevel);
                 }
                 _unit.UpgradeLevel = _upLevel;
                 
                 int _count = 0;
-                _unitId = inNode.Attributes["amount"];
-                if (_unitId != null)
+                _attr = inNode.Attributes["amount"];
+                if (_attr != null)
                 {
-                    _count = int.Parse(_unitId.Value);
+                    _count = int.Parse(_attr.Value);
                 }
 
                 if (_count > 0)

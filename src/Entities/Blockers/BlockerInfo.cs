@@ -17,26 +17,26 @@ namespace Bravelio.Entities.Blockers
 
         public BlockerInfo(XmlNode inNode)
         {
-            XmlAttribute id = inNode.Attributes["id"];
+            XmlAttribute attr = inNode.Attributes["id"];
 
-            if (id != null)
+            if (attr != null)
             {
-                blocker = (Blocker)(int.Parse(id.Value));
+                blocker = (Blocker)(int.Parse(attr.Value));
             }
-            id = inNode.Attributes["name"];
-            if (id != null)
+            attr = inNode.Attributes["name"];
+            if (attr != null)
             {
-                nameKey = id.Value;
+                nameKey = attr.Value;
             }
-            id = inNode.Attributes["src"];
-            if (id != null)
+            attr = inNode.Attributes["src"];
+            if (attr != null)
             {
-                src = id.Value;
+                src = attr.Value;
             }
-            id = inNode.Attributes["intro"];
-            if (id != null)
+            attr = inNode.Attributes["intro"];
+            if (attr != null)
             {
-                intro = id.Value;
+                intro = attr.Value;
             }
         }
 

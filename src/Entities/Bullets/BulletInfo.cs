@@ -21,31 +21,31 @@ namespace Bravelio.Entities.Bullets
 
         public BulletInfo(XmlNode inNode)
         {
-            XmlAttribute id = inNode.Attributes["id"];
+            XmlAttribute attr = inNode.Attributes["id"];
 
-            if (id != null)
+            if (attr != null)
             {
-                bullet = (Bullet)(int.Parse(id.Value));
+                bullet = (Bullet)(int.Parse(attr.Value));
             }
-            id = inNode.Attributes["src"];
-            if (id != null)
+            attr = inNode.Attributes["src"];
+            if (attr != null)
             {
-                src = id.Value;
+                src = attr.Value;
             }
-            id = inNode.Attributes["a"];
-            if (id != null)
+            attr = inNode.Attributes["a"];
+            if (attr != null)
             {
-                angle = int.Parse(id.Value);
+                angle = int.Parse(attr.Value);
             }
-            id = inNode.Attributes["tw"];
-            if (id != null)
+            attr = inNode.Attributes["tw"];
+            if (attr != null)
             {
-                trailWidth = int.Parse(id.Value);
+                trailWidth = int.Parse(attr.Value);
             }
-            id = inNode.Attributes["tl"];
-            if (id != null)
+            attr = inNode.Attributes["tl"];
+            if (attr != null)
             {
-                trailLength = int.Parse(id.Value);
+                trailLength = int.Parse(attr.Value);
             }
         }
 

@@ -20,16 +20,16 @@ namespace Bravelio.Entities.Drops
         { }
         public DropInfo(XmlNode inNode)
         {
-            XmlAttribute id = inNode.Attributes["id"];
+            XmlAttribute attr = inNode.Attributes["id"];
 
-            if (id != null)
+            if (attr != null)
             {
-                drop = (Drop)(int.Parse(id.Value));
+                drop = (Drop)(int.Parse(attr.Value));
             }
-            id = inNode.Attributes["src"];
-            if (id != null)
+            attr = inNode.Attributes["src"];
+            if (attr != null)
             {
-                src = id.Value;
+                src = attr.Value;
             }
 
         }
