@@ -83,17 +83,17 @@ namespace Bravelio.Entities.Armies
         public void Clear()
 		{
 			Cache.Instance.ClearArmy(army);
-			var ranks = Cache.Instance.GetUnitsUpgrades(army);
+			var unitUpgrades = Cache.Instance.GetUnitsUpgrades(army);
 			foreach (var unit in units)
 			{
-				unit.UpgradeLevel = ranks.ContainsKey(unit.Unit) ? ranks[unit.Unit] : -1;
+				unit.UpgradeLevel = unitUpgrades.ContainsKey(unit.Unit) ? unitUpgrades[unit.Unit] : -1;
 			}
 
-			var skillsLocal = Cache.Instance.GetSkillShells(army);
+			var skillShells = Cache.Instance.GetSkillShells(army);
 
 			foreach(var skill in skills)
 			{
-				skill.Shells = skillsLocal.ContainsKey(skill.Skill) ? skillsLocal[skill.Skill] : 0;
+				skill.Shells = skillShells.ContainsKey(skill.Skill) ? skillShells[skill.Skill] : 0;
 			}
 		}
 
@@ -433,10 +433,10 @@ namespace Bravelio.Entities.Armies
 		{
 			if(inCurrentLevel!=null)
 			{
-				int lind = levelIndexOf(inCurrentLevel);
-				foreach(int l in ADS_LEVELS)
+				int levelIndex = levelIndexOf(inCurrentLevel);
+				foreach(int adsLevelIndex in ADS_LEVELS)
 				{
-					if(l == lind)
+					if(adsLevelIndex == levelIndex)
 					{
 						return true;
 					}

@@ -366,11 +366,11 @@ namespace Bravelio.Entities.Armies
 
                 if (blockers.ContainsKey(_bInfo))
                 {
-                    float[] floats = blockers[_bInfo];
-                    float[] floats1 = new float[floats.Length + 1];
-                    floats.CopyTo(floats1, 0);
-                    floats1[floats.Length] = _pos;
-                    blockers[_bInfo] = floats1;
+                    float[] positions = blockers[_bInfo];
+                    float[] newPositions = new float[positions.Length + 1];
+                    positions.CopyTo(newPositions, 0);
+                    newPositions[positions.Length] = _pos;
+                    blockers[_bInfo] = newPositions;
                 }
                 else
                 {

@@ -372,10 +372,10 @@ namespace Bravelio.Entities.Game
 
             Rank levelRank = Ranks.Ranks.GetRank(levelXP);
             Rank oldRank = Rank.None;
-            Rank[] levelRankes = Cache.Instance.GetLevelRanks(PlayerInfo.Instance.CurrentArmy.Army);
-            if (level.Id < levelRankes.Length)
+            Rank[] levelRanks = Cache.Instance.GetLevelRanks(PlayerInfo.Instance.CurrentArmy.Army);
+            if (level.Id < levelRanks.Length)
             {
-                oldRank = levelRankes[level.Id];
+                oldRank = levelRanks[level.Id];
             }
             if ((oldRank != Rank.None && levelRank > oldRank) ||
                 oldRank == Rank.None)

@@ -23,7 +23,7 @@ namespace Bravelio.Entities.Game {
         void StartExit();
         void ConfirmExit();
         void CancelExit();
-        void PrepareSkill(SkillInfo inScript);
+        void PrepareSkill(SkillInfo inSkill);
         void CancelPreparedSkills();
     }
 

@@ -11,9 +11,9 @@ namespace Bravelio.Entities.Units
 		private int end;
 		private Bravelio.Entities.Sounds.Sounds.Sound sound;
 		
-		public UnitAnimationInfo( Animations inAnimtaion, int inStart, int inEnd, Bravelio.Entities.Sounds.Sounds.Sound inSound )
+		public UnitAnimationInfo( Animations inAnimation, int inStart, int inEnd, Bravelio.Entities.Sounds.Sounds.Sound inSound )
 		{
-			animation = inAnimtaion;
+			animation = inAnimation;
 			start = inStart;
 			end = inEnd;
 			sound = inSound;

@@ -246,8 +246,8 @@ namespace Bravelio.Entities.Units
 
 		private void initializeUnitProperties( XmlNode inNode )
 		{
-			UnitLevelInfo unitPropety = new UnitLevelInfo( inNode );
-			unitLevels.Add( unitPropety.UpgradeLevel, unitPropety );
+			UnitLevelInfo unitLevel = new UnitLevelInfo( inNode );
+			unitLevels.Add( unitLevel.UpgradeLevel, unitLevel );
 		}
 
 		private int getUpgradeLevelIndex()
