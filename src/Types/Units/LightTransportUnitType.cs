@@ -26,7 +26,7 @@ namespace Bravelio.Types.Units
 
 		public override bool IsBlockedWith(Blocker inBlocker)
 		{
-			if (inBlocker != default(Blocker))
+			if (inBlocker != Blocker.Hadgehog)
 			{
 				return inBlocker == Blocker.Barbwire;
 			}
