@@ -34,7 +34,7 @@ namespace Bravelio.Utils
 				uvs[i + verticesLength] = new Vector2(u1, 1f - inTextureCoords.yMin);
 			}
 			
-			List<int[]> edges = getExtranalEdges(inMesh);
+			List<int[]> edges = getExternalEdges(inMesh);
 			
 			for(int i = 0; i < edges.Count; i++)
 			{
@@ -77,7 +77,7 @@ namespace Bravelio.Utils
 				triangles.Add(inMesh.triangles[i + 2]);
 			}
 
-			List<int[]> edges = getExtranalEdges(inMesh);
+			List<int[]> edges = getExternalEdges(inMesh);
 
 			{
 				int left = 0;
@@ -181,7 +181,7 @@ namespace Bravelio.Utils
 		
 		
 		
-		private static List<int[]> getExtranalEdges(Mesh inMesh)
+		private static List<int[]> getExternalEdges(Mesh inMesh)
 		{
 			List<int[]> edges = new List<int[]>();
 
