@@ -16,7 +16,7 @@ namespace Bravelio.Utils
 			return parseRoot(textAsset.bytes);
 		}
 
-		public static XmlNode SetRoot(byte[] inXmlBytes)
+		public static XmlNode GetRoot(byte[] inXmlBytes)
 		{
 			return parseRoot(inXmlBytes);
 		}
