@@ -7,7 +7,7 @@ namespace Bravelio.Ads.Providers {
 		void RequestBannerAd(bool isTesting);
 		void RequestBannerAd(bool isTesting, string extras);
 		void ShowBannerView(bool isShow);
-		void CreateInterstital(string intestitalAdId);
+		void CreateInterstital(string interstitalAdId);
 		void RequestInterstitalAd();
 		void ShowInterstital();
 
