@@ -7,12 +7,12 @@ namespace Bravelio.Tests
 {
 	public abstract class XmlTest
 	{
-		protected void checkMatching(XmlNode inCopmareNode, string inCompareAttrName, XmlNode inOrigNode, string inOrigAttrName)
+		protected void checkMatching(XmlNode inCompareNode, string inCompareAttrName, XmlNode inOrigNode, string inOrigAttrName)
 		{
-			XmlAttribute xmlAttribute = inCopmareNode.Attributes[inCompareAttrName];
-			if (xmlAttribute != null)
+			XmlAttribute compareAttribute = inCompareNode.Attributes[inCompareAttrName];
+			if (compareAttribute != null)
 			{
-				bool flag = false;
+				bool matched = false;
 				if (inOrigNode != null)
 				{
 					foreach (XmlNode childNode in inOrigNode.ChildNodes)
@@ -21,17 +21,17 @@ namespace Bravelio.Tests
 						{
 							continue;
 						}
-						XmlAttribute xmlAttribute2 = childNode.Attributes[inOrigAttrName];
-						if (xmlAttribute2 != null && xmlAttribute2.Value == xmlAttribute.Value)
+						XmlAttribute origAttribute = childNode.Attributes[inOrigAttrName];
+						if (origAttribute != null && origAttribute.Value == compareAttribute.Value)
 						{
-							flag = true;
+							matched = true;
 							break;
 						}
 					}
 				}
-				if (!flag)
+				if (!matched)
 				{
-					trace("Attribute " + inCompareAttrName + "=" + xmlAttribute.Value + " doesn't match attribute " + inOrigAttrName + " from <" + ((inOrigNode == null) ? "null" : inOrigNode.Name) + ">");
+					trace("Attribute " + inCompareAttrName + "=" + compareAttribute.Value + " doesn't match attribute " + inOrigAttrName + " from <" + ((inOrigNode == null) ? "null" : inOrigNode.Name) + ">");
 				}
 			}
 		}
@@ -55,7 +55,7 @@ namespace Bravelio.Tests
 
 		protected void checkAttributes(XmlNode inNode, CheckAttrParams[] inParams)
 		{
-			string text = string.Empty;
+			string id = string.Empty;
 			for (int i = 0; i < inParams.Length; i++)
 			{
 				string attr = inParams[i].Attr;
@@ -64,40 +64,40 @@ namespace Bravelio.Tests
 				{
 					if (inParams[i].IsMandatory)
 					{
-						trace("<" + inNode.Name + "> " + ((text != string.Empty) ? ("with id=" + text + " ") : string.Empty) + "doesn't contain \"" + attr + "\" attribute ");
+						trace("<" + inNode.Name + "> " + ((id != string.Empty) ? ("with id=" + id + " ") : string.Empty) + "doesn't contain \"" + attr + "\" attribute ");
 					}
 					continue;
 				}
 				if (xmlAttribute.Value == string.Empty)
 				{
-					trace("<" + inNode.Name + "> " + ((text != string.Empty) ? ("with id=" + text + " ") : string.Empty) + "contains empty \"" + attr + "\" attribute ");
+					trace("<" + inNode.Name + "> " + ((id != string.Empty) ? ("with id=" + id + " ") : string.Empty) + "contains empty \"" + attr + "\" attribute ");
 					continue;
 				}
 				if (inParams[i].Type != typeof(string))
 				{
 					if (inParams[i].Type.IsEnum)
 					{
-						object obj;
-						if (!Enum.TryParse(inParams[i].Type, xmlAttribute.Value, out obj) || !Enum.IsDefined(inParams[i].Type, obj))
+						object enumValue;
+						if (!Enum.TryParse(inParams[i].Type, xmlAttribute.Value, out enumValue) || !Enum.IsDefined(inParams[i].Type, enumValue))
 						{
-							trace("<" + inNode.Name + "> " + ((text != string.Empty) ? ("with id=" + text + " ") : string.Empty) + " attribute \"" + attr + "\" with type " + inParams[i].Type + " contains wrong value \"" + xmlAttribute.Value + "\"");
+							trace("<" + inNode.Name + "> " + ((id != string.Empty) ? ("with id=" + id + " ") : string.Empty) + " attribute \"" + attr + "\" with type " + inParams[i].Type + " contains wrong value \"" + xmlAttribute.Value + "\"");
 						}
 						continue;
 					}
-					int result;
-					bool flag = int.TryParse(xmlAttribute.Value, out result);
-					float result2;
-					bool flag2 = float.TryParse(xmlAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result2);
-					bool result3;
-					bool flag3 = bool.TryParse(xmlAttribute.Value, out result3);
-					if ((!flag2 && inParams[i].Type == typeof(float)) || (!flag && inParams[i].Type == typeof(int)) || (!flag3 && inParams[i].Type == typeof(bool)))
+					int intValue;
+					bool isInt = int.TryParse(xmlAttribute.Value, out intValue);
+					float floatValue;
+					bool isFloat = float.TryParse(xmlAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue);
+					bool boolValue;
+					bool isBool = bool.TryParse(xmlAttribute.Value, out boolValue);
+					if ((!isFloat && inParams[i].Type == typeof(float)) || (!isInt && inParams[i].Type == typeof(int)) || (!isBool && inParams[i].Type == typeof(bool)))
 					{
-						trace("<" + inNode.Name + "> " + ((text != string.Empty) ? ("with id=" + text + " ") : string.Empty) + " attribute \"" + attr + "\" " + inParams[i].Type + " contains wrong typed value \"" + xmlAttribute.Value + "\"");
+						trace("<" + inNode.Name + "> " + ((id != string.Empty) ? ("with id=" + id + " ") : string.Empty) + " attribute \"" + attr + "\" " + inParams[i].Type + " contains wrong typed value \"" + xmlAttribute.Value + "\"");
 					}
 				}
 				if (attr == "id")
 				{
-					text = xmlAttribute.Value;
+					id = xmlAttribute.Value;
 				}
 			}
 		}
@@ -109,9 +109,9 @@ namespace Bravelio.Tests
 
 		protected void checkNodesContent(XmlNode inNode, CheckParams[] inParams)
 		{
-			int num = inParams.Length;
-			bool[] array = new bool[num];
-			for (int i = 0; i < num; i++)
+			int paramsCount = inParams.Length;
+			bool[] found = new bool[paramsCount];
+			for (int i = 0; i < paramsCount; i++)
 			{
 				for (int j = 0; j < inNode.ChildNodes.Count; j++)
 				{
@@ -122,7 +122,7 @@ namespace Bravelio.Tests
 					}
 					if (xmlNode.Name == inParams[i].Tag)
 					{
-						array[i] = true;
+						found[i] = true;
 						if (inParams[i].Callback != null)
 						{
 							inParams[i].Callback(xmlNode);
@@ -133,15 +133,15 @@ namespace Bravelio.Tests
 						int indexByNodeName = getIndexByNodeName(inParams, xmlNode.Name);
 						if (indexByNodeName == -1)
 						{
-							XmlAttribute xmlAttribute = inNode.Attributes["id"];
-							trace("unexpected <" + xmlNode.Name + "> tag inside <" + inNode.Name + ">" + ((xmlAttribute != null) ? xmlAttribute.Value : string.Empty));
+							XmlAttribute idAttribute = inNode.Attributes["id"];
+							trace("unexpected <" + xmlNode.Name + "> tag inside <" + inNode.Name + ">" + ((idAttribute != null) ? idAttribute.Value : string.Empty));
 						}
 					}
 				}
 			}
-			for (int k = 0; k < array.Length; k++)
+			for (int k = 0; k < found.Length; k++)
 			{
-				if (!array[k] && inParams[k].IsMandatory)
+				if (!found[k] && inParams[k].IsMandatory)
 				{
 					trace("<" + inParams[k].Tag + "> doesn't exist");
 				}
