@@ -36,13 +36,13 @@ namespace Bravelio.Tests
 
 		private void checkArmyContent(XmlNode inNode)
 		{
-			ArmyInfo info1 = new ArmyInfo(inNode);
-			info1.InitializeLevels(inNode);
-			ArmyInfo info2 = (ArmyInfo)info1.Clone();
-			checkForEquality(info1, info2);
-			if(info1.Skills == null || info1.Skills.Length != 4)
+			ArmyInfo original = new ArmyInfo(inNode);
+			original.InitializeLevels(inNode);
+			ArmyInfo clone = (ArmyInfo)original.Clone();
+			checkForEquality(original, clone);
+			if(original.Skills == null || original.Skills.Length != 4)
 			{
-				trace("Army " + info1.Army + " should contain difinetly 4 (FOUR) skills in all its levels.");
+				trace("Army " + original.Army + " should contain difinetly 4 (FOUR) skills in all its levels.");
 			}
 		}
 	}

@@ -37,10 +37,10 @@ namespace Bravelio.Tests
 
 		private void checkDropContent(XmlNode inNode)
 		{
-			DropInfo info1 = new DropInfo(inNode);
-			info1.Amount = 777;
-			DropInfo info2 = (DropInfo)info1.Clone();
-			checkForEquality(info1, info2);
+			DropInfo original = new DropInfo(inNode);
+			original.Amount = 777;
+			DropInfo clone = (DropInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 	}
 }

@@ -35,9 +35,9 @@ namespace Bravelio.Tests
 
 		private void checkSkillContent(XmlNode inNode)
 		{
-			SkillInfo obj = new SkillInfo(inNode);
-			SkillInfo skillInfo = (SkillInfo)obj.Clone();
-			checkForEquality(obj, skillInfo);
+			SkillInfo original = new SkillInfo(inNode);
+			SkillInfo clone = (SkillInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 	}
 }

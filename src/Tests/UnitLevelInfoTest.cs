@@ -60,9 +60,9 @@ namespace Bravelio.Tests
 
 		private void checkUpgradeContent(XmlNode inNode)
 		{
-			UnitLevelInfo obj = new UnitLevelInfo(inNode);
-			UnitLevelInfo unitLevelInfo = (UnitLevelInfo)obj.Clone();
-			checkForEquality(obj, unitLevelInfo);
+			UnitLevelInfo original = new UnitLevelInfo(inNode);
+			UnitLevelInfo clone = (UnitLevelInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 	}
 }

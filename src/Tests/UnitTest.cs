@@ -41,8 +41,8 @@ namespace Bravelio.Tests
 		private void checkUnitAnimationInfoClonning()
 		{
 			UnitAnimationInfo original = new UnitAnimationInfo(Animations.Attack, 10, 10, Sound.Machinegun);
-			UnitAnimationInfo unitAnimationInfo = (UnitAnimationInfo)original.Clone();
-			checkForEquality(original, unitAnimationInfo);
+			UnitAnimationInfo clone = (UnitAnimationInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 
 		private void checkArmiesContent(XmlNode inNode)
@@ -55,8 +55,8 @@ namespace Bravelio.Tests
 			XmlParser.ParseXmlNode(inNode, "units", checkUnitsContent);
 			ArmyInfo armyInfo = new ArmyInfo(inNode);
 			UnitInfo unit = armyInfo.GetUnit(Unit.Soldier);
-			UnitInfo unitInfo = (UnitInfo)unit.Clone();
-			checkForEquality(unit, unitInfo);
+			UnitInfo clone = (UnitInfo)unit.Clone();
+			checkForEquality(unit, clone);
 		}
 
 		private void checkUnitsContent(XmlNode inNode)
@@ -73,15 +73,15 @@ namespace Bravelio.Tests
 		private void checkBodyContent(XmlNode inNode)
 		{
 			UnitBodyInfo original = new UnitBodyInfo(inNode);
-			UnitBodyInfo unitBodyInfo = (UnitBodyInfo)original.Clone();
-			checkForEquality(original, unitBodyInfo);
+			UnitBodyInfo clone = (UnitBodyInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 
 		private void checkMuzzleContent(XmlNode inNode)
 		{
 			UnitMuzzleInfo original = new UnitMuzzleInfo(inNode);
-			UnitMuzzleInfo unitMuzzleInfo = (UnitMuzzleInfo)original.Clone();
-			checkForEquality(original, unitMuzzleInfo);
+			UnitMuzzleInfo clone = (UnitMuzzleInfo)original.Clone();
+			checkForEquality(original, clone);
 		}
 	}
 }
