@@ -47,9 +47,9 @@ namespace Bravelio.Tests
 
 		private bool containsObjects(Type inType)
 		{
-			FieldInfo[] infos = inType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
-			foreach (FieldInfo i in infos) {
-				Type t = i.FieldType;
+			FieldInfo[] fields = inType.GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+			foreach (FieldInfo field in fields) {
+				Type t = field.FieldType;
 				if (!t.IsPrimitive && !t.IsEnum && t != typeof(String) && t.IsClass) {
 					return true;
 				}

@@ -70,10 +70,10 @@ namespace Bravelio.Tests
 
 		private void checkGameArmyContent(XmlNode inNode)
 		{
-			XmlAttribute xmlAttribute = inNode.Attributes["id"];
-			if (xmlAttribute != null)
+			XmlAttribute idAttribute = inNode.Attributes["id"];
+			if (idAttribute != null)
 			{
-				Army army = (Army)int.Parse(xmlAttribute.Value);
+				Army army = (Army)int.Parse(idAttribute.Value);
 				armyNode = null;
 				switch (army)
 				{
@@ -102,10 +102,10 @@ namespace Bravelio.Tests
 			{
 				return;
 			}
-			XmlAttribute xmlAttribute = inNode.Attributes["file"];
-			if (xmlAttribute != null)
+			XmlAttribute fileAttribute = inNode.Attributes["file"];
+			if (fileAttribute != null)
 			{
-				string value = xmlAttribute.Value;
+				string value = fileAttribute.Value;
 				if (string.IsNullOrEmpty(value))
 				{
 					trace("file attribute can't be empty.");

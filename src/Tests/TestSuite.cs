@@ -11,10 +11,9 @@ namespace Bravelio.Tests
 
 		public void Run()
 		{
-			ITest[] array = tests;
-			foreach (ITest iTest in array)
+			foreach (ITest test in tests)
 			{
-				iTest.Run();
+				test.Run();
 			}
 		}
 	}

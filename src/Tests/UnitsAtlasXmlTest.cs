@@ -100,10 +100,10 @@ namespace Bravelio.Tests
 
 		private void checkAtlasContent(XmlNode inUnitsNode)
 		{
-			XmlAttribute xmlAttribute = unitsNode.Attributes["file"];
-			if (xmlAttribute != null)
+			XmlAttribute fileAttribute = unitsNode.Attributes["file"];
+			if (fileAttribute != null)
 			{
-				string value = xmlAttribute.Value;
+				string value = fileAttribute.Value;
 				if (string.IsNullOrEmpty(value))
 				{
 					trace("file attribute can't be empty.");
