@@ -8,7 +8,7 @@ namespace Bravelio.Tests
 		private readonly XmlNode gameNode;
 		private readonly XmlNode glowsNode;
 
-		public GlowsAtlasXmlTest( XmlNode inGameNode, XmlNode inUnitsNode )
+		public GlowsAtlasXmlTest( XmlNode inGameNode, XmlNode inGlowsNode )
 		{
 			if ( inGameNode == null )
 			{
@@ -18,13 +18,13 @@ namespace Bravelio.Tests
 			{
 				gameNode = inGameNode;
 			}
-			if ( inUnitsNode == null )
+			if ( inGlowsNode == null )
 			{
 				trace( "Atlas node can't be null" );
 			}
 			else
 			{
-				glowsNode = inUnitsNode;
+				glowsNode = inGlowsNode;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Bravelio.Tests
 			}
 		}
 
-		private void checkAtlasContent( XmlNode inUnitsNode )
+		private void checkAtlasContent( XmlNode inGlowsNode )
 		{
 			XmlAttribute fileAttribute = glowsNode.Attributes["file"];
 			if ( fileAttribute != null )

@@ -56,7 +56,7 @@ namespace Bravelio.Tests
 			checkMatching(inNode,"src",levelsNode,"src");
 		}
 		
-		void checkAtlasContent (XmlNode inUnitsIntroNode)
+		void checkAtlasContent (XmlNode inLevelsNode)
 		{
 			XmlAttribute fileAtt = levelsNode.Attributes["file"];
 			if(fileAtt != null)

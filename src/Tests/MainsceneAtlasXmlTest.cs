@@ -24,16 +24,16 @@ namespace Bravelio.Tests
         }
 
 
-        private void checkAtlasContent(XmlNode inUnitsIntroNode)
+        private void checkAtlasContent(XmlNode inInterfaceNode)
         {
-            var src = interfaceNode.Attributes["file"];
-            var srcValue = src != null ? src.Value : null;
+            var fileAttribute = interfaceNode.Attributes["file"];
+            var fileValue = fileAttribute != null ? fileAttribute.Value : null;
 
-            if (src != null)
-                if (srcValue == null || srcValue.Length == 0)
+            if (fileAttribute != null)
+                if (fileValue == null || fileValue.Length == 0)
                     trace("file attribute can't be empty.");
-                else if (srcValue != "images/main")
-                    trace("Attribute file=\"" + srcValue + "\" value doesn't match declared const ResourcesCollection.Main=\"images/main\" ");
+                else if (fileValue != "images/main")
+                    trace("Attribute file=\"" + fileValue + "\" value doesn't match declared const ResourcesCollection.Main=\"images/main\" ");
         }
     }
 }

@@ -46,16 +46,16 @@ namespace Bravelio.Tests
         }
 
 
-        private void checkAtlasContent(XmlNode inUnitsIntroNode)
+        private void checkAtlasContent(XmlNode inInterfaceNode)
         {
-            var src = interfaceNode.Attributes["file"];
-            var srcValue = src != null ? src.Value : null;
+            var fileAttribute = interfaceNode.Attributes["file"];
+            var fileValue = fileAttribute != null ? fileAttribute.Value : null;
 
-            if (src != null)
-                if (srcValue == null || srcValue.Length == 0)
+            if (fileAttribute != null)
+                if (fileValue == null || fileValue.Length == 0)
                     trace("file attribute can't be empty.");
-                else if (srcValue != "images/menus")
-                    trace("Attribute file=\"" + srcValue + "\" value doesn't match declared const ResourcesCollection.Menus=\"images/menus\" ");
+                else if (fileValue != "images/menus")
+                    trace("Attribute file=\"" + fileValue + "\" value doesn't match declared const ResourcesCollection.Menus=\"images/menus\" ");
         }
     }
 }
