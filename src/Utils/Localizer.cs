@@ -14,13 +14,13 @@ namespace Bravelio.Utils
 		{	
 		}
 
-		public static string Localize(string inString)
+		public static string Localize(string inKey)
 		{
-			Dictionary<string, string> d;
+			Dictionary<string, string> texts;
 			Locale locale = Cache.Instance.Locale;
 			if(!dict.ContainsKey(locale))
 			{
-				d = new Dictionary<string, string>();
+				texts = new Dictionary<string, string>();
 				XmlNode root = XmlParser.LoadAndGetRoot(ResourcesCollection.LocalizedText(locale));
 				for(int i = 0; i < root.ChildNodes.Count; i++)
 				{
@@ -30,9 +30,9 @@ namespace Bravelio.Utils
 						XmlAttribute keyAttribute = child.Attributes["key"];
 						if(keyAttribute != null)
 						{
-							if(!d.ContainsKey(keyAttribute.Value))
+							if(!texts.ContainsKey(keyAttribute.Value))
 							{
-								d.Add(keyAttribute.Value, child.Attributes["text"].Value.Replace("\\n", "\n"));
+								texts.Add(keyAttribute.Value, child.Attributes["text"].Value.Replace("\\n", "\n"));
 							}
 							else
 							{
@@ -41,13 +41,13 @@ namespace Bravelio.Utils
 						}
 					}
 				}
-				dict.Add(locale, d);
+				dict.Add(locale, texts);
 			}
 			else
 			{
-				d = dict[locale];
+				texts = dict[locale];
 			}
-			return d.ContainsKey(inString) ? d[inString] : inString;
+			return texts.ContainsKey(inKey) ? texts[inKey] : inKey;
 		}
 	}
 }
