@@ -67,7 +67,7 @@ namespace Bravelio.Controllers
         }
 
         /// <summary>A unit of either side died.</summary>
-        public void EnemyDied(UnitInfo inUnit, Vector3 inPosition)
+        public void UnitDied(UnitInfo inUnit, Vector3 inPosition)
         {
             game.UnitDied(inUnit, inPosition);
         }

@@ -286,7 +286,7 @@ public class UnitBehaviour : MonoBehaviour
                 flyUpFx("+" + unit.Reward);
             }
 
-            enemyDied();
+            unitDied();
             hideGroupIndicator();
             destroyRage();
 
@@ -367,7 +367,7 @@ public class UnitBehaviour : MonoBehaviour
                             GameObject.Destroy(gameObject);
                             if (unit.IsEnemy)
                             {
-                                enemyDied();
+                                unitDied();
                             }
                         }
                     }
@@ -439,9 +439,9 @@ public class UnitBehaviour : MonoBehaviour
         }
     }
 
-    private void enemyDied()
+    private void unitDied()
     {
-        GameController.Instance.EnemyDied(unit, transform.position);
+        GameController.Instance.UnitDied(unit, transform.position);
     }
 
     private void updateDeathPosition()
