@@ -26,9 +26,9 @@ public class LevelsMenuBehaviour : MenuBehaviour
 	///<summary>
 	///Setups the backgroud.
 	///</summary>
-	protected override void setupBackgroud ()
+	protected override void setupBackground ()
 	{
-		base.setupBackgroud ();
+		base.setupBackground ();
 		if (header != null) {
 			Destroy (header.gameObject);
 			header = null;

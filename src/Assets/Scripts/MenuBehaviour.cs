@@ -43,7 +43,7 @@ public class MenuBehaviour : MonoBehaviour
 	/// <summary>
 	/// Centers the back in the view, puts the header at the top.
 	/// </summary>
-	protected virtual void setupBackgroud()
+	protected virtual void setupBackground()
 	{
 		Camera camera = Camera.mainCamera;
 		if (back != null)
@@ -115,7 +115,7 @@ public class MenuBehaviour : MonoBehaviour
 	protected void Start()
 	{
 		scale = Screen.height / SCREEN_HEIGHT;
-		setupBackgroud();
+		setupBackground();
 		setupAds();
 		initializeButtons();
 	}

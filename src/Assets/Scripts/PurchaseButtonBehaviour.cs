@@ -33,7 +33,7 @@ internal class PurchaseButtonBehaviour : UnitButtonBehaviour, ICooldownable
 
 	private int _queueUnits;
 
-	private float prevOrtoSize;
+	private float prevOrthoSize;
 
 	private float progress = 1f;
 

@@ -41,7 +41,7 @@ internal class IntroducingPopupBehaviour : PopupBehaviour
 	private const int GROUPS_WIDTH = 800;
 	private const int GROUP_LABEL_HEIGHT = 50;
 	
-	private float GROUPS_BUTTONS_DEVIDER = 0.85f;
+	private float GROUPS_BUTTONS_DIVIDER = 0.85f;
 	
 	private bool isUnitsEmpty;
 	private bool isBlockersEmpty;
@@ -72,7 +72,7 @@ internal class IntroducingPopupBehaviour : PopupBehaviour
 		
 		Initialize (inButtons, 1);
 		
-		menuButtons.TopPadding = GROUPS_BUTTONS_DEVIDER;
+		menuButtons.TopPadding = GROUPS_BUTTONS_DIVIDER;
 		
 		currentLevel = PlayerInfo.Instance.CurrentLevel;
 	}

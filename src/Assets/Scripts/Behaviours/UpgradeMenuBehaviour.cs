@@ -13,7 +13,7 @@ public class UpgradeMenuBehaviour : MenuBehaviour
 	private const float SCENE_WIDTH = 1280f;
 
 	private const float BUTTONS_PADDING = -0.68f;
-	private const float BUTTONS_DEVIDER = 0.8f;
+	private const float BUTTONS_DIVIDER = 0.8f;
 
 	private const float DEFAULT_TEXT_WIDTH = 0.25f;
 	private const float DEFAULT_TEXT_HEIGHT = 0.3f;
@@ -54,13 +54,13 @@ public class UpgradeMenuBehaviour : MenuBehaviour
 
 	#region Initializing
 
-	protected override void setupBackgroud ()
+	protected override void setupBackground ()
 	{
 		Camera.mainCamera.transform.position = new Vector3(0, 0, Camera.mainCamera.transform.position.z);
 		scale = Screen.width / SCENE_WIDTH;
 		BitmapAtlas atlas = BitmapAtlases.Instance.Get ("images/main");
 		setupFrame (atlas, back);
-		base.setupBackgroud();
+		base.setupBackground();
 
 		if (header != null)
 		{
@@ -127,7 +127,7 @@ public class UpgradeMenuBehaviour : MenuBehaviour
 	{
 		base.initializeButtons ();
 
-		menuButtons.TopPadding = BUTTONS_DEVIDER;
+		menuButtons.TopPadding = BUTTONS_DIVIDER;
 		MenuButtonViewHandler[] buttonHandlers = null;
 
 		if (PlayerInfo.Instance.CurrentLevel != null)

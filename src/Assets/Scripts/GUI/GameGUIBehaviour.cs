@@ -66,7 +66,7 @@ public class GameGUIBehaviour : MonoBehaviour
     private ShowUpBehaviour showUpScript;
     private Camera mainCamera;
     private IGame game;
-    private float prevOrtoSize;
+    private float prevOrthoSize;
     private float prevBalance;
     private float interface_scale;
 
@@ -97,7 +97,7 @@ public class GameGUIBehaviour : MonoBehaviour
 
     private void Update()
     {
-        if (mainCamera.orthographicSize != prevOrtoSize)
+        if (mainCamera.orthographicSize != prevOrthoSize)
         {
             handleScreenScale(mainCamera);
         }
@@ -111,7 +111,7 @@ public class GameGUIBehaviour : MonoBehaviour
     private void handleScreenScale(Camera inMainCam)
     {
         float screenScale = inMainCam.orthographicSize * inMainCam.aspect * 2f / 1280f;
-        prevOrtoSize = inMainCam.orthographicSize;
+        prevOrthoSize = inMainCam.orthographicSize;
         updateButtons(screenScale);
         updateTimer(screenScale);
     }

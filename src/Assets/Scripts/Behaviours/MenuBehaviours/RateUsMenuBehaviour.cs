@@ -6,9 +6,9 @@ class RateUsMenuBehaviour : MenuBehaviour
 {
     # region Overrides
 
-    protected override void setupBackgroud()
+    protected override void setupBackground()
     {
-        base.setupBackgroud();
+        base.setupBackground();
 
         this.scale = Screen.height / SCREEN_HEIGHT;
     }

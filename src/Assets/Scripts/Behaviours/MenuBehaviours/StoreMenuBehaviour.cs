@@ -31,10 +31,10 @@ public class StoreMenuBehaviour : MenuBehaviour
 
     # region Overrides
 
-    protected override void setupBackgroud()
+    protected override void setupBackground()
     {
         this.scale = Screen.width / SCENE_WIDTH;
-        base.setupBackgroud();
+        base.setupBackground();
         if (this.header != null)
         {
             Destroy(this.header.gameObject);
