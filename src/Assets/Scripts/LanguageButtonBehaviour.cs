@@ -62,7 +62,7 @@ internal class LanguageButtonBehaviour : ButtonBehaviour
 	protected override void setupBack(string inAtlas, string inViewSrc, Vector3 inLocalPos)
 	{
 		base.setupBack(inAtlas, inViewSrc, inLocalPos);
-		this.setupCollider(this.button_width * 2f, this.button_height, 10f);
+		this.setupCollider(this.button_width * 2f, this.button_height, COLLIDER_DEPTH);
 	}
 
 	private void Update()

@@ -110,7 +110,7 @@ internal class SkillUpgradeButtonBehaviour : ButtonBehaviour, ISelectable
 		this.setupBack("images/gradients", this.skill.Src, this.BACK_POS);
 		this.back.renderer.material.SetFloat("_Cutoff", 1f);
 		this.setupFrame();
-		this.setupCollider(this.button_width / 2f + this.panel_width, this.button_height, 10f, (this.panel_width - this.button_width / 2f) / 2f);
+		this.setupCollider(this.button_width / 2f + this.panel_width, this.button_height, COLLIDER_DEPTH, (this.panel_width - this.button_width / 2f) / 2f);
 		float widthScale;
 		float heightScale;
 		this.tuneUpSize(out widthScale, out heightScale);

@@ -9,7 +9,7 @@ public abstract class ButtonBehaviour : MonoBehaviour
 {
 	private const float SCENE_WIDTH = 1280f;
 
-	private const float COLLIDER_DEPTH = 10f;
+	protected const float COLLIDER_DEPTH = 10f;
 
 	protected readonly float SCENE_HEIGHT = 800f;
 
